@@ -1,0 +1,31 @@
+using UnityEngine;
+/// <summary>
+/// Sends Msg_KeyBack on Back/Menu, ignoring further presses for 0.5 s of unscaled time after each
+/// one.
+/// </summary>
+public class KeyListener : BaseAllSceneSingleton<KeyListener> {
+    private float count=0;
+    // Use this for initialization
+    void Start () {
+	
+	}
+
+    // Update is called once per frame
+    void Update()
+    {
+        count += Time.unscaledDeltaTime;
+        if (count >=0.5f)
+        {
+            if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Menu))
+            {
+                count = 0;
+                BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_KeyBack",null);
+            }
+        }
+        // Caps the counter so it cannot keep growing; 0.5 keeps the key enabled.
+        if (count >= 10f)
+        {
+            count = 0.5f;
+        }
+    }
+}

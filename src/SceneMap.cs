@@ -1,0 +1,52 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class SceneMap : SceneBase {
+
+	private GameObject cj;
+	
+	void Awake()
+	{
+		// Mode 1 is the normal campaign. StageButton and StageInfo read this value to choose level
+		// ids, resource paths and number text.
+		GameShare.CurMode = 1;
+		
+		if (Application.platform == RuntimePlatform.Android) {
+			Application.targetFrameRate = 30;
+		} else {
+			Application.targetFrameRate = 40;
+		}
+		
+		// While this scene is alive, any sender of Msg_PopCoinNotEnough opens the buy-coin panel
+		// under UIRoot.
+		BaseAllSceneSingleton<MSGCenter>.GetInstance().Register("Msg_PopCoinNotEnough",OnPopCoinNotEnough );
+	}
+	
+	void OnDestory()
+	{
+		BaseAllSceneSingleton<MSGCenter>.GetInstance().Remove("Msg_PopCoinNotEnough",OnPopCoinNotEnough );
+	}
+
+	// Use this for initialization
+	void Start () {
+		// StageButton.OnClickLock parents its pop-ups under this scene's UIRoot through CurScene.
+		ManagerScene.CurScene = transform;
+		
+		MicData mic = new MicData ("BGmenu",true);
+		BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("PLAY_BGM",mic);
+		
+	}
+
+	// Update is called once per frame
+	void Update () {
+
+	}
+
+	private void OnPopCoinNotEnough(object data)
+	{
+		string path = "prefab/ui/" + "buyCoinPanel";
+		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject (path)as GameObject);
+		login.transform.SetParent (UIRoot, false);
+	}
+
+}

@@ -1,0 +1,80 @@
+using UnityEngine;
+
+/// <summary>
+/// Menu scene that tilts cj with the device's sideways acceleration.
+/// </summary>
+public class SceneStart : SceneBase
+{
+	public Transform cj;
+
+	private Vector3 accer = Vector3.zero;
+	private Vector3 temp = Vector3.zero;
+	private float originX;
+	private float speed = 1;
+	private float z;
+	private bool rotate;
+	private float flag = 1;
+
+	// Use this for initialization
+	void Start()
+	{
+		MicData data = new MicData("BGmenu", true);
+
+		MSGCenter.GetInstance().RunListener("PLAY_BGM", data);
+		ManagerScene.CurScene = transform;
+	}
+
+	// Update is called once per frame
+	void Update()
+	{
+		accer = Input.acceleration;
+		// Changes below 0.04 are ignored, so sensor noise doesn't retarget the tilt.
+		if (Mathf.Abs(accer.x - originX) > 0.04f)
+		{
+			flag = -1;
+			if (accer.x > originX)
+			{
+				flag = 1;
+			}
+			originX = accer.x;
+			rotate = true;
+			// The target is 20 degrees per unit of acceleration, clamped to ±20. For example, x =
+			// 0.5 gives 10 degrees.
+			z = accer.x * 20;
+			if (z > 20)
+			{
+				z = 20;
+			}
+			if (z < -20)
+			{
+				z = -20;
+			}
+			if (z < 340 && z > 180)
+			{
+				z = 340;
+			}
+		}
+		if (rotate)
+		{
+			// Eases toward the target by 1 degree per frame in the direction of flag.
+			temp += new Vector3(0, 0, speed * flag);
+			if (flag > 0)
+			{
+				if (temp.z >= z)
+				{
+					temp.z = z;
+					rotate = false;
+				}
+			}
+			else
+			{
+				if (temp.z <= z)
+				{
+					temp.z = z;
+					rotate = false;
+				}
+			}
+			cj.localEulerAngles = temp;
+		}
+	}
+}

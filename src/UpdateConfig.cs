@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class UpdateConfig {
+
+
+    public static readonly string VersionFile = "manifest.json";
+
+    public static readonly string DBFile = "Archery_config";
+
+    public static readonly string PackageName = "com.archer.championshoot";
+    public static int Version = 100;
+
+}
