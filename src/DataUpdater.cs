@@ -111,9 +111,10 @@ public class DataUpdater : BaseAllSceneSingleton<DataUpdater>
 
         if (string.IsNullOrEmpty(sourceFile.error))
         {
+            int localVersion = GetLocalVersion();
             File.WriteAllBytes(targetPath, sourceFile.bytes);
             serverVersion = GetVersionFromFile(targetPath);
-            if (serverVersion > GetLocalVersion())
+            if (serverVersion > localVersion)
             {
                 StartCoroutine(DownloadDBFile());
             }
@@ -148,7 +149,7 @@ public class DataUpdater : BaseAllSceneSingleton<DataUpdater>
 
     private string GetUrl()
     {
-        return string.Format("http://203.0.113.15/request.php?name=archeryclub&packagename={0}&chanal={1}&versioncode={2}&dataversion={3}",
+        return string.Format(UpdateConfig.URL + "?name=archeryclub&packagename={0}&chanal={1}&versioncode={2}&dataversion={3}",
           UpdateConfig.PackageName, GetChanal(), 100, GetLocalVersion());
     }
 

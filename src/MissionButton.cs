@@ -36,11 +36,35 @@ public class MissionButton : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
+		missionType = UserData.GetInstance().GetCurMission();
+		Refresh();
 	}
 
 	// Update is called once per frame
 	void Update()
 	{
+		// A running mission's time is read again once a second.
+		counter += Time.unscaledDeltaTime;
+		if (missionType != 0 && !complete && counter >= 1)
+		{
+			counter = 0;
+			Refresh();
+		}
+	}
+
+	// No mission: take one. Running: time left and progress. Time up: get the reward.
+	void Refresh()
+	{
+		timeOffset = UserData.GetInstance().GetMissionRemainTime();
+		complete = missionType != 0 && timeOffset == 0;
+		CangetMission.SetActive(missionType == 0);
+		CangetReward.SetActive(complete);
+		Doing.SetActive(missionType != 0 && !complete);
+		if (Doing.activeSelf)
+		{
+			time.text = GameUtil.ConvertToTimeStr(timeOffset);
+			progressImage.fillAmount = 1 - (float)timeOffset / GameData.GetInstance().MissionData[missionType].time;
+		}
 	}
 
 	public void OnClickMission()
@@ -70,9 +94,13 @@ public class MissionButton : MonoBehaviour
 
 	public void OnComplete(object data)
 	{
+		missionType = 0;
+		Refresh();
 	}
 
 	public void OnGetMission(object data)
 	{
+		missionType = (int)data;
+		Refresh();
 	}
 }

@@ -24,6 +24,7 @@ public class MissionPanel : MonoBehaviour, LayerOderInterface
 	// Use this for initialization
 	void Start()
 	{
+		Init();
 		LayerOderManager.GetInstance().Push(this);
 		bg.anchoredPosition += new Vector2(0, 1700);
 
@@ -69,8 +70,39 @@ public class MissionPanel : MonoBehaviour, LayerOderInterface
 		seq.Play();
 	}
 
+	// Shows curIndex's mission; the button shows its time to take it (mode 1) or the reward to get.
+	void Init()
+	{
+		MissionConfig m = GameData.GetInstance().MissionData[curIndex];
+		MissionTitle.text = m.title;
+		MissionDesc.text = m.desc;
+		MissionReward.text = m.reward.ToString();
+		ButtonTxt.text = mode == 1 ? GameUtil.ConvertToTimeStr(m.time) : "Get";
+		for (int i = 0; i < pics.Count; i++)
+		{
+			pics[i].SetActive(i + 1 == curIndex);
+		}
+	}
+
 	public void OutToAndFreshIn()
 	{
+		Sequence seq = DOTween.Sequence();
+		seq.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.OutSine));
+		seq.AppendCallback(delegate ()
+		{
+			// A mission still running was not completed: the panel just closes.
+			if (UserData.GetInstance().GetCurMission() != 0)
+			{
+				Destroy(this.gameObject);
+				return;
+			}
+			mode = 1;
+			curIndex = UserData.GetInstance().RandMission();
+			Init();
+			StartCoroutine(IntoAct1());
+		});
+		seq.SetAutoKill(true);
+		seq.Play();
 	}
 
 	public void OnClickMid()
@@ -84,7 +116,7 @@ public class MissionPanel : MonoBehaviour, LayerOderInterface
 		}
 		else
 		{
-			// The panel stays open after completing, because OutToAndFreshIn does nothing.
+			// After completing, OutToAndFreshIn offers a new mission in the same panel.
 			UserData.GetInstance().CompleteMission(curIndex);
 			OutToAndFreshIn();
 		}

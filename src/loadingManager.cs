@@ -23,6 +23,7 @@ public class LoadingManager : MonoBehaviour
         }
         return _instance;
     }
+    public static LoadingManager INSTANCE { get { return GetInstance(); } }
 
     /// <summary>
     /// View names are keys of loadData; an empty string means no view is set.
@@ -141,6 +142,9 @@ public class LoadingManager : MonoBehaviour
         if(view == "game"){ resNum += 5; }
         return resNum;
     }
+
+    // The avatar "body" is the bow prefab loaded in the game view's bow slot.
+    public string GetHeroResPath(string bow) { return "prefab/bow/gong_" + bow; }
 
     public Object GetObject(string s)
     {

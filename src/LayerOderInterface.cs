@@ -1,0 +1,5 @@
+// A panel on the back-key stack of LayerOderManager.
+public interface LayerOderInterface
+{
+    void OnBack();
+}
