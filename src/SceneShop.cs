@@ -9,7 +9,7 @@ public class SceneShop : SceneBase
 		ManagerScene.CurScene = this.transform;
         BaseAllSceneSingleton<MSGCenter>.GetInstance().Register("Msg_PopCoinNotEnough", OnPopCoinNotEnough);
     }
-    private void OnDestory()
+    private void OnDestroy()
     {
         BaseAllSceneSingleton<MSGCenter>.GetInstance().Remove("Msg_PopCoinNotEnough", OnPopCoinNotEnough);
 

@@ -22,7 +22,7 @@ public class SceneSuperMap : SceneBase {
 		BaseAllSceneSingleton<MSGCenter>.GetInstance().Register("Msg_PopCoinNotEnough",OnPopCoinNotEnough );
 	}
 	
-	void OnDestory()
+	void OnDestroy()
 	{
 		BaseAllSceneSingleton<MSGCenter>.GetInstance().Remove("Msg_PopCoinNotEnough",OnPopCoinNotEnough );
 	}

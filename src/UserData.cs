@@ -331,7 +331,7 @@ public class UserData
 
     public bool IsCurentLevelNext(int id)
     {
-        return id == GetUnlockLevelNum() + 1;
+        return id == Levels(id).Keys.DefaultIfEmpty().Max() + 1;
     }
 
     // Keeps the best stars and score, ORs the flags, and unlocks the next level when passed.

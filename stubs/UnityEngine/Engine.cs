@@ -235,7 +235,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (var r in roots.ToArray()) DestroyNow(r);
+            // OnDestroy may make new objects (a singleton asked for again): destroy until none is left.
+            for (int pass = 0; pass < 5 && roots.Count > 0; pass++) foreach (var r in roots.ToArray()) DestroyNow(r);
             roots.Clear();
             behaviours.Clear();
             coroutines.Clear();
@@ -338,7 +339,7 @@ namespace UnityEngine
             t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
             || t.IsArray && Serializable(t.GetElementType())
             || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0])
-            || t.IsClass && !t.IsGenericType && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t);
+            || t.IsClass && !t.IsArray && !t.IsGenericType && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t);
 
         static object Value(object v, Dictionary<Object, Object> map, int depth)
         {
