@@ -144,7 +144,10 @@ public class LoadingManager : MonoBehaviour
     }
 
     // The avatar "body" is the bow prefab loaded in the game view's bow slot.
-    public string GetHeroResPath(string bow) { return "prefab/bow/gong_" + bow; }
+    public string GetHeroResPath(string bow)
+    {
+        return "prefab/bow/gong_" + bow;
+    }
 
     public Object GetObject(string s)
     {

@@ -243,7 +243,6 @@ public class BattleTests
     public void WindShiftsTheShotLessWithAStrongerArrow()
     {
         using var d = new TempDir();
-        UpdateConfig.URL = "http://127.0.0.1:" + PlayerRun.FreePort() + "/request.php";
         Game.Start(d.Path);
         Host.LoadScene("init");
         Host.Step(40);

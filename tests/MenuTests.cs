@@ -36,7 +36,6 @@ public class MenuTests
 
     static void InProcess(TempDir d)
     {
-        UpdateConfig.URL = "http://127.0.0.1:1/request.php";
         Game.Start(d.Path);
         Host.LoadScene("init");
         Host.Wait(1);

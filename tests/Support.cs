@@ -72,10 +72,13 @@ public static class PlayerRun
 
 public static class Game
 {
-    // Starts the engine on a fresh data folder and clears the game's own static singletons.
+    // Starts the engine on a fresh data folder, clears the game's own static singletons and points the
+    // server settings at unused loopback ports (a test that needs a server sets its own).
     public static void Start(string data)
     {
         Host.Start(Repo.Assets, data);
+        UpdateConfig.URL = "http://127.0.0.1:" + PlayerRun.FreePort() + "/request.php";
+        HttpNetWork.httpIP = "http://127.0.0.1:" + PlayerRun.FreePort() + "/Archery/login";
         foreach (var t in typeof(UserData).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
