@@ -1,6 +1,6 @@
 // Stands in for FullSerializer's converter bases (fsBaseConverter, fsDirectConverter<T>); member values go
-// through a small reflection serializer in place of fsSerializer: numbers, bools, strings, enums (by name),
-// arrays, and structs or classes by their public fields and settable properties.
+// through a small reflection serializer in place of fsSerializer: numbers, enums (by name), arrays, and
+// structs by their public fields and settable properties.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -53,12 +53,8 @@ namespace FullSerializer
 
         static fsData Write(Type t, object v)
         {
-            if (v == null) return fsData.Null;
             if (t.IsEnum) return new fsData(v.ToString());
-            if (v is bool) return new fsData((bool)v);
-            if (v is string) return new fsData((string)v);
             if (v is float || v is double) return new fsData(Convert.ToDouble(v));
-            if (t.IsPrimitive) return new fsData(Convert.ToInt64(v));
             if (t.IsArray)
             {
                 var list = new List<fsData>();
@@ -78,15 +74,8 @@ namespace FullSerializer
 
         static object Read(fsData d, Type t)
         {
-            if (d.IsNull)
-            {
-                if (t.IsValueType) throw new InvalidCastException("null for a " + t.Name);
-                return null;
-            }
             if (t.IsEnum) return Enum.Parse(t, d.AsString);
-            if (t == typeof(string)) return d.AsString;
-            if (t == typeof(bool)) return d.AsBool;
-            if (t.IsPrimitive) return Convert.ChangeType(d.IsDouble ? (object)d.AsDouble : d.AsInt64, t);
+            if (t.IsPrimitive) return Convert.ChangeType(d.AsDouble, t);
             if (t.IsArray)
             {
                 List<fsData> list = d.AsList;

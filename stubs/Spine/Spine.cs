@@ -52,8 +52,6 @@ namespace Spine
 
     public class Animation
     {
-        public string Name;
-
         // Index (counted in values) of the first frame whose time is greater than target; frames are
         // step values long, and the caller knows frame 0 is at or before target.
         public static int binarySearch(float[] values, float target, int step)

@@ -17,31 +17,23 @@ namespace UnityEngine
         public static float deltaTime { get; private set; } = Engine.Step;
         public static float unscaledDeltaTime { get; private set; } = Engine.Step;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time;
-        public static float fixedDeltaTime = 0.02f;
-        public static float smoothDeltaTime => deltaTime;
-        public static int frameCount => Engine.frame;
         internal static void Advance()
         {
             unscaledDeltaTime = Engine.Step;
             deltaTime = Engine.Step * timeScale;
             time += deltaTime;
-            unscaledTime += Engine.Step;
             realtimeSinceStartup += Engine.Step;
         }
         internal static void Reset()
         {
             timeScale = 1;
             deltaTime = unscaledDeltaTime = Engine.Step;
-            time = unscaledTime = realtimeSinceStartup = 0;
+            time = realtimeSinceStartup = 0;
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Chinese = 6, English = 10, Unknown = 42 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -50,18 +42,8 @@ namespace UnityEngine
         public static string persistentDataPath { get; internal set; } = "";
         public static string dataPath => assets;
         public static string streamingAssetsPath => Path.Combine(assets, "StreamingAssets");
-        public static string temporaryCachePath => persistentDataPath;
         public static int targetFrameRate = -1;
-        public static bool runInBackground;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
-        public static string version => "1.0";
-        public static string identifier => "com.archer.championshoot";
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static void Quit() { Host.Quit = true; Host.Emit("[app] Quit"); }
-        public static void OpenURL(string url) => Host.Emit("[app] OpenURL " + url);
     }
 
     public static class PlayerPrefs
@@ -86,14 +68,9 @@ namespace UnityEngine
         }
         static void Clear(string key) { s.ints.Remove(key); s.floats.Remove(key); s.strings.Remove(key); }
         public static void SetInt(string key, int v) { Clear(key); s.ints[key] = v; Save(); }
-        public static void SetFloat(string key, float v) { Clear(key); s.floats[key] = v; Save(); }
         public static void SetString(string key, string v) { Clear(key); s.strings[key] = v ?? ""; Save(); }
         public static int GetInt(string key, int def = 0) => s.ints.TryGetValue(key, out var v) ? v : def;
-        public static float GetFloat(string key, float def = 0) => s.floats.TryGetValue(key, out var v) ? v : def;
         public static string GetString(string key, string def = "") => s.strings.TryGetValue(key, out var v) ? v : def;
-        public static bool HasKey(string key) => s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { Clear(key); Save(); }
-        public static void DeleteAll() { s = new Store(); Save(); }
     }
 
     public static class JsonUtility
@@ -107,8 +84,7 @@ namespace UnityEngine
         }
 
         static readonly JsonSerializerOptions Relaxed = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool pretty)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             var sb = new StringBuilder();
@@ -140,9 +116,7 @@ namespace UnityEngine
                 sb.Append(s.Contains('.') || s.Contains('E') ? s : s + ".0");
                 return;
             }
-            if (t.IsEnum) { sb.Append(Convert.ToInt64(v)); return; }
             if (t.IsPrimitive) { sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture)); return; }
-            if (typeof(Object).IsAssignableFrom(t)) { sb.Append("{\"instanceID\":").Append(v is Object o && o ? o.GetInstanceID() : 0).Append('}'); return; }
             Type e = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
             if (e != null)
             {
@@ -159,11 +133,10 @@ namespace UnityEngine
         public static object FromJson(string json, Type t)
         {
             if (string.IsNullOrEmpty(json)) return t.IsValueType ? Activator.CreateInstance(t) : null;
-            object o = typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : Activator.CreateInstance(t, true);
+            object o = Activator.CreateInstance(t, true);
             using (var doc = JsonDocument.Parse(json)) Fill(o, doc.RootElement);
             return o;
         }
-        public static void FromJsonOverwrite(string json, object o) { using (var doc = JsonDocument.Parse(json)) Fill(o, doc.RootElement); }
 
         static void Fill(object o, JsonElement el)
         {
@@ -173,10 +146,8 @@ namespace UnityEngine
 
         static object Read(JsonElement v, Type t, object old)
         {
-            if (typeof(Object).IsAssignableFrom(t)) return old;
             if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.ToString();
             if (t == typeof(bool)) return v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.Number && v.GetDouble() != 0;
-            if (t.IsEnum) return Enum.ToObject(t, v.GetInt64());
             if (t.IsPrimitive) return Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
@@ -193,54 +164,34 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
     public interface ILogger { bool logEnabled { get; set; } }
     public class Logger : ILogger { public bool logEnabled { get; set; } = true; }
 
     public static class Debug
     {
         public static ILogger logger { get; } = new Logger();
-        public static ILogger unityLogger => logger;
-        public static bool isDebugBuild => false;
         static void Out(string s) { if (logger.logEnabled) Host.Emit(s); }
         public static void Log(object msg) => Out(Str(msg));
-        public static void Log(object msg, Object context) => Out(Str(msg));
-        public static void LogFormat(string fmt, params object[] args) => Out(string.Format(fmt, args));
         public static void LogWarning(object msg) => Out("[warning] " + Str(msg));
-        public static void LogWarning(object msg, Object context) => LogWarning(msg);
         public static void LogError(object msg) => Out("[error] " + Str(msg));
-        public static void LogError(object msg, Object context) => LogError(msg);
-        public static void LogErrorFormat(string fmt, params object[] args) => LogError(string.Format(fmt, args));
         public static void LogException(Exception e) => Out("[exception] " + e);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
         static string Str(object o) => o == null ? "Null" : o.ToString();
     }
-
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
     public static class Screen
     {
         public static int width => 1920;
         public static int height => 1080;
-        public static float dpi => 160;
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen = true;
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319, Mouse0 = 323 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { Escape = 27, Menu = 319 }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-        public float deltaTime { get; set; }
     }
 
     public static class Input
@@ -249,38 +200,29 @@ namespace UnityEngine
         static HashSet<KeyCode> pending = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static bool touching;
         static TouchPhase phase;
-        static Vector2 pos, delta;
-        public static bool multiTouchEnabled = true;
-        public static bool simulateMouseWithTouches = true;
+        static Vector2 pos;
         public static Vector3 acceleration => Vector3.zero;
         public static Vector3 mousePosition => new Vector3(pos.x, pos.y, 0);
         public static int touchCount => touching ? 1 : 0;
-        public static Touch[] touches => touching ? new[] { GetTouch(0) } : new Touch[0];
-        public static bool touchSupported => true;
-        public static bool anyKeyDown => down.Count > 0 || touching && phase == TouchPhase.Began;
         public static Touch GetTouch(int i)
         {
             if (i != 0 || !touching) throw new ArgumentException("Index out of bounds.");
-            return new Touch { fingerId = 0, position = pos, deltaPosition = delta, phase = phase, tapCount = 1, deltaTime = Time.unscaledDeltaTime };
+            return new Touch { fingerId = 0, position = pos, phase = phase };
         }
         public static bool GetMouseButtonDown(int b) => b == 0 && touching && phase == TouchPhase.Began;
         public static bool GetMouseButton(int b) => b == 0 && touching && phase != TouchPhase.Ended;
         public static bool GetMouseButtonUp(int b) => b == 0 && touching && phase == TouchPhase.Ended;
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKey(KeyCode k) => down.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => false;
-        public static float GetAxis(string name) => 0;
 
         internal static void Queue(int kind, float x, float y) => events.Enqueue((kind, new Vector2(x, y)));
         internal static void Key(KeyCode k) => pending.Add(k);
-        internal static void Reset() { events.Clear(); pending.Clear(); down.Clear(); touching = false; pos = delta = Vector2.zero; }
+        internal static void Reset() { events.Clear(); pending.Clear(); down.Clear(); touching = false; pos = Vector2.zero; }
 
         // One queued touch event takes effect per frame.
         internal static void BeginFrame()
         {
             down = pending;
             pending = new HashSet<KeyCode>();
-            delta = Vector2.zero;
             if (touching && phase == TouchPhase.Ended) touching = false;
             else if (touching) phase = TouchPhase.Stationary;
             if (events.Count == 0) return;
@@ -288,7 +230,6 @@ namespace UnityEngine
             if (kind == 0) { touching = true; phase = TouchPhase.Began; pos = p; }
             else if (kind == 1)
             {
-                delta = p - pos;
                 if (touching && p != pos) phase = TouchPhase.Moved;
                 pos = p;
             }

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
-        internal static List<(MonoBehaviour mb, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static int frame, tapFrame = -1;
         internal static bool inTap;
         internal static string pendingScene;
@@ -53,7 +52,7 @@ namespace UnityEngine
             mb.woken = true;
             behaviours.Add(mb);
             Send(mb, "Awake", null);
-            if (!mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) Enable(mb);
+            if (!mb.destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
         }
         internal static void Enable(MonoBehaviour mb)
         {
@@ -76,7 +75,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) return;
                 if (c is MonoBehaviour mb && !mb.destroyed)
                 {
-                    if (!mb.woken) Wake(mb); else if (mb.enabled) Enable(mb);
+                    if (!mb.woken) Wake(mb); else Enable(mb);
                 }
             }
             foreach (var t in go.transform.children.ToArray())
@@ -165,7 +164,7 @@ namespace UnityEngine
             co.wait = cur;
             if (cur is WaitForSeconds ws) co.until = Time.time + ws.seconds;
             else if (cur is Coroutine c) { if (c.done) co.wait = null; else c.waiter = co; }
-            else if (cur is IEnumerator e && !(cur is CustomYieldInstruction))
+            else if (cur is IEnumerator e)
             {
                 var child = new Coroutine { owner = co.owner, routine = e, waiter = co };
                 co.wait = child;
@@ -205,11 +204,6 @@ namespace UnityEngine
             }
             foreach (var b in behaviours.ToArray())
                 if (!b.destroyed && b.running && b.started) Send(b, "Update", null);
-            foreach (var inv in invokes.Where(i => i.at <= Time.time).ToArray())
-            {
-                invokes.Remove(inv);
-                if (!inv.mb.destroyed) Send(inv.mb, inv.method, null);
-            }
             foreach (var co in coroutines.ToArray())
                 if (!co.done && Ready(co)) Resume(co);
             coroutines.RemoveAll(c => c.done);
@@ -241,21 +235,15 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
-            invokes.Clear();
             frame = 0;
             tapFrame = -1;
             pendingScene = null;
         }
 
-        internal static void MakeLive(GameObject go, Transform parent)
+        internal static void MakeLive(GameObject go)
         {
             foreach (var t in go.transform.Walk(true)) t.gameObject.live = true;
-            if (parent != null)
-            {
-                go.transform._parent = parent;
-                parent.children.Add(go.transform);
-            }
-            else roots.Add(go);
+            roots.Add(go);
             if (go.activeInHierarchy) Activate(go);
         }
     }
@@ -266,7 +254,7 @@ namespace UnityEngine
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly Stubs = typeof(Object).Assembly;
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion rot)
+        internal static Object Instantiate(Object original)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -283,14 +271,9 @@ namespace UnityEngine
             GameObject copy = Copy(src, map);
             copy.name = src.name + "(Clone)";
             Transform t = copy.transform;
-            if (pos.HasValue || parent == null || worldStays)
-            {
-                t._parent = parent;
-                t.position = pos ?? src.transform.position;
-                t.rotation = pos.HasValue ? rot : src.transform.rotation;
-                t._parent = null;
-            }
-            Engine.MakeLive(copy, parent);
+            t.position = src.transform.position;
+            t.rotation = src.transform.rotation;
+            Engine.MakeLive(copy);
             return map[original];
         }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Random.InitState(0);
-            SceneManager.Reset();
             Debug.logger.logEnabled = true;
             Quit = false;
             Application.assets = assetsRoot;
@@ -63,7 +62,6 @@ namespace UnityEngine
             string why = go == null ? "not found" : !go.activeInHierarchy ? "not active" : null;
             T s = go != null ? go.GetComponent<T>() : null;
             if (why == null && s == null) why = "no " + typeof(T).Name;
-            if (why == null && !s.enabled) why = "disabled";
             if (why == null && !s.IsInteractable()) why = "not interactable";
             if (why != null)
             {

@@ -8,41 +8,26 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 o, Vector3 d) { origin = o; direction = d.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
-    }
-
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider?.transform;
-        public GameObject gameObject => collider?.gameObject;
     }
 
     public class Collider : Component
     {
-        [SerializeField] bool m_Enabled = true;
-        public bool isTrigger;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        internal virtual bool Cast(Vector3 o, Vector3 d, out float t, out Vector3 n) { t = 0; n = default; return false; }
+        internal virtual bool Cast(Vector3 o, Vector3 d, out float t) { t = 0; return false; }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center, size = Vector3.one;
         // Slab test in the box's local space (the object's transform, rotation and scale included).
-        internal override bool Cast(Vector3 o, Vector3 d, out float t, out Vector3 n)
+        internal override bool Cast(Vector3 o, Vector3 d, out float t)
         {
             Vector3 lo = transform.InverseTransformPoint(o) - center, ld = transform.InverseTransformPoint(o + d) - center - lo;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
-            int axis = 0;
-            n = default;
             t = 0;
             for (int i = 0; i < 3; i++)
             {
@@ -50,27 +35,19 @@ namespace UnityEngine
                 if (Math.Abs(ld[i]) < 1e-9f) { if (lo[i] < -h || lo[i] > h) return false; continue; }
                 float a = (-h - lo[i]) / ld[i], b = (h - lo[i]) / ld[i];
                 if (a > b) (a, b) = (b, a);
-                if (a > near) { near = a; axis = i; }
+                if (a > near) near = a;
                 far = Math.Min(far, b);
                 if (near > far) return false;
             }
             if (far < 0) return false;
             t = Math.Max(near, 0);
-            Vector3 ln = Vector3.zero;
-            ln[axis] = -Math.Sign(ld[axis]);
-            n = transform.TransformDirection(ln).normalized;
             return true;
         }
     }
 
-    public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-    public class MeshCollider : Collider { public Mesh sharedMesh; }
-
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public static bool Raycast(Vector3 origin, Vector3 dir, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, dir, out _, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
         public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hit = default;
@@ -81,9 +58,9 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
                 foreach (var c in go.components.OfType<Collider>())
-                    if (c.enabled && !c.destroyed && c.Cast(origin, d, out float t, out Vector3 n) && t <= maxDistance && (!found || t < hit.distance))
+                    if (!c.destroyed && c.Cast(origin, d, out float t) && t <= maxDistance && (!found || t < hit.distance))
                     {
-                        hit = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
+                        hit = new RaycastHit { point = origin + d * t, distance = t, collider = c };
                         found = true;
                     }
             }
@@ -91,68 +68,37 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth, orthographicSize = 5, aspect = 16f / 9f;
-        public bool orthographic;
-        public int cullingMask = -1;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public float fieldOfView = 60;
         public static Camera main =>
-            Engine.AllLive().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
-        public Ray ScreenPointToRay(Vector3 p)
-        {
-            float h = Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2), x = (p.x / Screen.width * 2 - 1) * h * aspect, y = (p.y / Screen.height * 2 - 1) * h;
-            return new Ray(transform.position, transform.TransformDirection(new Vector3(x, y, 1)));
-        }
+            Engine.AllLive().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
     }
 
     public sealed class Animator : Behaviour
     {
-        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public string state = "";
-        public float speed = 1;
-        public static int StringToHash(string name) => name.GetHashCode();
-        public void SetBool(string name, bool v) => parameters[name] = v;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public void SetInteger(string name, int v) => parameters[name] = v;
-        public void SetFloat(string name, float v) => parameters[name] = v;
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void Play(string name, int layer = -1, float normalizedTime = 0) => state = name;
-        public void Play(int hash, int layer = -1, float normalizedTime = 0) => state = hash.ToString();
+        public void SetBool(string name, bool v) { }
+        public void Play(string name, int layer = -1, float normalizedTime = 0) { }
+        public void Play(int hash, int layer = -1, float normalizedTime = 0) { }
     }
 
-    public class AudioClip : Object
-    {
-        public float length => 0;
-    }
+    public class AudioClip : Object { }
 
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] bool m_Playing;
         public AudioClip clip;
-        public bool loop, mute, playOnAwake = true;
-        public float volume = 1, pitch = 1;
-        public bool isPlaying => m_Playing && enabled && gameObject.activeInHierarchy;
+        public bool loop;
+        public float volume = 1;
+        public bool isPlaying => m_Playing && gameObject.activeInHierarchy;
         static string Name(AudioClip c) => c != null ? c.name : "null";
         public void Play() { m_Playing = clip != null; Host.Emit($"[audio] play {Name(clip)} on {name}{(loop ? " loop" : "")} volume {volume:0.##}"); }
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1);
         public void PlayOneShot(AudioClip c, float scale) => Host.Emit($"[audio] oneshot {Name(c)} on {name} volume {volume * scale:0.##}");
         public void Stop() { if (m_Playing) Host.Emit($"[audio] stop {Name(clip)} on {name}"); m_Playing = false; }
-        public void Pause() => m_Playing = false;
     }
 
-    public class Texture : Object { public int width, height; }
-    public class Texture2D : Texture { public Texture2D(int w, int h) { width = w; height = h; } }
-    public class Font : Object { }
-
-    public class Sprite : Object
-    {
-        public Texture2D texture;
-        public Rect rect => texture != null ? new Rect(0, 0, texture.width, texture.height) : new Rect(0, 0, 100, 100);
-    }
+    public class Sprite : Object { }
 
     public class Shader : Object
     {
@@ -162,33 +108,22 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Color color = Color.white;
-        public Texture mainTexture;
-        public Material(Shader s) { shader = s; }
-        public Material(Material m) { shader = m.shader; color = m.color; mainTexture = m.mainTexture; name = m.name; }
         Material() { }
-        public void SetColor(string n, Color c) { if (n == "_Color") color = c; }
-        public Color GetColor(string n) => color;
-        public void SetFloat(string n, float v) { }
     }
 
     public class Mesh : Object
     {
         public int subMeshCount = 1;
-        public Vector3[] vertices = new Vector3[0];
         public void CombineMeshes(CombineInstance[] items, bool mergeSubMeshes = true, bool useMatrices = true)
         {
             subMeshCount = mergeSubMeshes ? 1 : items.Length;
         }
     }
 
-    public struct Matrix4x4 { }
-
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
         public int subMeshIndex { get; set; }
-        public Matrix4x4 transform { get; set; }
     }
 
     public class Renderer : Component
@@ -198,9 +133,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material[] sharedMaterials { get => m_Materials; set => m_Materials = value ?? new Material[0]; }
         public Material[] materials { get => m_Materials; set => m_Materials = value ?? new Material[0]; }
-        public Material sharedMaterial { get => m_Materials.FirstOrDefault(); set => m_Materials = new[] { value }; }
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public bool isVisible => m_Enabled;
     }
 
     public class MeshRenderer : Renderer { }
@@ -208,18 +140,9 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
         public Transform[] bones = new Transform[0];
-        public Transform rootBone;
     }
-    public sealed class MeshFilter : Component { public Mesh mesh, sharedMesh; }
 
-    public class EllipsoidParticleEmitter : Component
-    {
-        public bool emit = true, enabled = true;
-        public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 1, maxEnergy = 1, minEmission = 10, maxEmission = 10;
-        public Vector3 worldVelocity, localVelocity;
-        public void ClearParticles() { }
-        public void Emit() { }
-    }
+    public class EllipsoidParticleEmitter : Component { }
 
     // The Android Java side: every call is printed; billing answers unpaid.
     public class AndroidJavaObject : IDisposable
@@ -228,19 +151,13 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         static string Args(object[] a) => string.Join(", ", a.Select(x => x is AndroidJavaObject j ? j.className : Convert.ToString(x, System.Globalization.CultureInfo.InvariantCulture)));
         internal static void Print(string m, object[] a) => Host.Emit($"[android] {m}({Args(a)})");
-        public void Call(string method, params object[] args) => Print(method, args);
-        public T Call<T>(string method, params object[] args) { Print(method, args); return Default<T>(); }
         public void CallStatic(string method, params object[] args)
         {
             Print(method, args);
             if (method == "pay" && args.Length > 0) GameObject.Find("sdkmanager")?.SendMessage("OnPayFailed", Convert.ToString(args[0], System.Globalization.CultureInfo.InvariantCulture));
         }
-        public T CallStatic<T>(string method, params object[] args) { Print(method, args); return Default<T>(); }
-        public T Get<T>(string field) => Default<T>();
         public T GetStatic<T>(string field) { Print(field, new object[0]); return Default<T>(); }
-        public void Set<T>(string field, T v) { }
-        public void SetStatic<T>(string field, T v) { }
-        static T Default<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("currentActivity") : typeof(T) == typeof(string) ? (T)(object)"" : default;
+        static T Default<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("currentActivity") : default;
         public void Dispose() { }
     }
 
@@ -253,7 +170,6 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
-        public void AddField(string name, int value) => AddField(name, value.ToString());
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
     }
 
@@ -261,19 +177,16 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
-        public string url { get; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; } = new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
         public bool isDone => true;
-        public float progress => 1;
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public override bool keepWaiting => false;
 
         public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             try
             {
                 if (url.StartsWith("http://") || url.StartsWith("https://"))
@@ -304,5 +217,6 @@ namespace UnityEngine
     }
 }
 
+// Namespaces the game imports; nothing in them is used.
 namespace UnityEngine.SocialPlatforms { public interface ILocalUser { } }
-namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly } }
+namespace UnityEngine.Rendering { public enum ShadowCastingMode { } }

@@ -1,19 +1,17 @@
 // Stands in for the Unity engine's Resources, SceneManager and asset import: assets are plain-text layout files.
 //
 // Layout format (Assets/Resources/<path>.layout), one object per line, 2-space indentation = child:
-//   Name : Comp1(Field=value, Field2=value), Comp2 [active=false layer=Target tag=Cover pos=(x,y,z) rot=(x,y,z) scale=(x,y,z) anchored=(x,y) size=(w,h)]
+//   Name : Comp1(Field=value, Field2=value), Comp2 [active=false layer=Target tag=Cover pos=(x,y,z) rot=(x,y,z)]
 //   @path/of/prefab [as Name] [: Comp(Field=v)] [flags]   nested prefab copy; listed components it has get the values, others are added
-//   # comment (whole line)
-// Values: 3, 1.5, true, EnumName (A|B for flags), "text" or bare text, (x,y[,z[,w]]) vectors/colors/euler rotations,
-//   [a, b] arrays and lists, {Field=v, ...} nested [Serializable] objects, null.
-//   Object fields: Name or a/b binds to that object of this file (nearest: own subtree, then each ancestor's, then all),
-//   taking its component of the field's type; res:path loads a Resources asset; new:name makes a blank one.
+// Values: 3, 1.5, true, EnumName, "text" or bare text, (x,y,z) vectors, [a, b] arrays and lists.
+//   Object fields: Name binds to that object of this file (nearest: own subtree, then each ancestor's, then all),
+//   taking its component of the field's type; new:name makes a blank one.
 //   Unnamed reference fields of game scripts bind by default to the object named like the field.
-//   UnityEvent fields (Button onClick, Toggle onValueChanged): Comp.Method or Comp.Method(arg) or [A.M, B.N]; Comp is looked
-//   for on the object and its ancestors first, then anywhere in the file.
+//   UnityEvent fields (Button onClick): Comp.Method; Comp is looked for on the object and its ancestors first, then
+//   anywhere in the file.
 //   Field names: a field, else its m_Name backing field, else a property.
 // A single root line carrying only a ScriptableObject type is that asset: `level_3 : LevelInfo(levelId=3)`.
-// Other files under Resources: .wav/.mp3/.ogg AudioClip, .png/.jpg Sprite, .txt/.json/.bytes TextAsset.
+// Other files under Resources: .wav AudioClip.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +20,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.Events;
-using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -43,67 +40,31 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             if (!cache.TryGetValue(path, out var o)) cache[path] = o = Import(path);
-            if (o is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
-            if (o is Sprite sp && type == typeof(Texture2D)) return sp.texture;
             return o != null && type.IsInstanceOfType(o) ? o : null;
         }
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { loaded = Load(path, type), doneFrame = Engine.frame + 1 };
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { doneFrame = Engine.frame + 1 };
-        public static void UnloadAsset(Object o) { }
 
         static Object Import(string path)
         {
             string baseName = Path.Combine(Application.dataPath, "Resources", path);
             if (File.Exists(baseName + ".layout")) return Layout.LoadAsset(path, File.ReadAllLines(baseName + ".layout"));
-            string name = Path.GetFileName(path);
-            foreach (var ext in new[] { ".wav", ".mp3", ".ogg" })
-                if (File.Exists(baseName + ext)) return new AudioClip { name = name };
-            foreach (var ext in new[] { ".png", ".jpg" })
-                if (File.Exists(baseName + ext)) return new Sprite { name = name, texture = new Texture2D(2, 2) { name = name } };
-            foreach (var ext in new[] { ".txt", ".json", ".bytes" })
-                if (File.Exists(baseName + ext)) return new TextAsset(File.ReadAllBytes(baseName + ext)) { name = name };
+            if (File.Exists(baseName + ".wav")) return new AudioClip { name = Path.GetFileName(path) };
             return null;
         }
-    }
-
-    public class TextAsset : Object
-    {
-        public byte[] bytes { get; }
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
-        public TextAsset() : this(new byte[0]) { }
-        internal TextAsset(byte[] b) { bytes = b; }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public bool isLoaded => true;
-        public int buildIndex => -1;
-    }
-
     public static class SceneManager
     {
-        static string active = "";
-        internal static void Reset() => active = "";
-        public static Scene GetActiveScene() => new Scene { name = active };
         public static void LoadScene(string name) => Engine.pendingScene = name;
-        public static void LoadScene(string name, LoadSceneMode mode) => LoadScene(name);
-        public static AsyncOperation LoadSceneAsync(string name)
-        {
-            LoadScene(name);
-            return new AsyncOperation { doneFrame = Engine.frame + 1 };
-        }
 
         internal static void Build(string name)
         {
-            active = name;
             string file = Path.Combine(Application.dataPath, "Resources", "scenes", name + ".layout");
             if (!File.Exists(file))
             {
@@ -123,8 +84,6 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine
 {
-    using UnityEngine.SceneManagement;
-
     internal static class Layout
     {
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -158,7 +117,7 @@ namespace UnityEngine
             foreach (var raw in lines)
             {
                 string s = raw.TrimEnd();
-                if (s.Trim().Length == 0 || s.TrimStart().StartsWith("#")) continue;
+                if (s.Trim().Length == 0) continue;
                 var l = new Line { depth = (s.Length - s.TrimStart().Length) / 2 };
                 s = s.Trim();
                 if (s.EndsWith("]"))
@@ -215,7 +174,7 @@ namespace UnityEngine
                 else
                 {
                     bool rect = parent != null && parent.transform is RectTransform
-                        || l.comps.Any(c => { var t = FindType(path, c.type); return t != null && (typeof(UIBehaviour).IsAssignableFrom(t) || t == typeof(Canvas) || t == typeof(CanvasGroup) || t == typeof(RectTransform)); });
+                        || l.comps.Any(c => { var t = FindType(path, c.type); return t != null && (typeof(UIBehaviour).IsAssignableFrom(t) || t == typeof(Canvas) || t == typeof(CanvasGroup)); });
                     go = new GameObject(l.name, false, rect);
                 }
                 foreach (var (type, args) in l.comps)
@@ -258,9 +217,6 @@ namespace UnityEngine
                     case "tag": go.tag = Unquote(v); break;
                     case "pos": t.localPosition = (Vector3)Value(ctx, typeof(Vector3), v, go); break;
                     case "rot": t.localRotation = Quaternion.Euler((Vector3)Value(ctx, typeof(Vector3), v, go)); break;
-                    case "scale": t.localScale = (Vector3)Value(ctx, typeof(Vector3), v, go); break;
-                    case "anchored": if (t is RectTransform r) r.anchoredPosition = (Vector2)Value(ctx, typeof(Vector2), v, go); break;
-                    case "size": if (t is RectTransform rs) rs.sizeDelta = (Vector2)Value(ctx, typeof(Vector2), v, go); break;
                     default: Debug.LogWarning($"layout {ctx.path}: unknown flag {k}"); break;
                 }
             }
@@ -297,7 +253,7 @@ namespace UnityEngine
                 if (typeof(UnityEventBase).IsAssignableFrom(ft))
                 {
                     var ev = (UnityEventBase)(f != null ? f.GetValue(target) : p.GetValue(target));
-                    foreach (var call in value.StartsWith("[") ? SplitTop(value.Substring(1, value.Length - 2), ',') : new List<string> { value }) Wire(ctx, ev, call, go);
+                    Wire(ctx, ev, value, go);
                     return;
                 }
                 object v = Value(ctx, ft, value, go);
@@ -318,8 +274,8 @@ namespace UnityEngine
 
         static void Wire(Ctx ctx, UnityEventBase ev, string call, GameObject go)
         {
-            int dot = call.IndexOf('.'), paren = call.IndexOf('(');
-            string type = call.Substring(0, dot), method = paren < 0 ? call.Substring(dot + 1) : call.Substring(dot + 1, paren - dot - 1);
+            int dot = call.IndexOf('.');
+            string type = call.Substring(0, dot), method = call.Substring(dot + 1);
             Type t = FindType(ctx.path, type);
             if (t == null) return;
             Component target = null;
@@ -327,33 +283,21 @@ namespace UnityEngine
             if (target == null)
                 target = ctx.roots.SelectMany(r => r.transform.Walk(true)).Select(x => x.gameObject.GetComponent(t)).FirstOrDefault(x => x != null);
             if (target == null) { Debug.LogWarning($"layout {ctx.path}: no {type} for {call}"); return; }
-            object arg = null;
-            if (paren >= 0)
-            {
-                string a = call.Substring(paren + 1, call.LastIndexOf(')') - paren - 1).Trim();
-                var m = target.GetType().GetMethods(All).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
-                arg = m == null ? a : Value(ctx, m.GetParameters()[0].ParameterType, a, go);
-            }
-            ev.AddPersistent(target, method, arg);
+            ev.AddPersistent(target, method);
         }
 
         static object Value(Ctx ctx, Type t, string v, GameObject go)
         {
             v = v.Trim();
-            if (v == "null") return null;
             if (t == typeof(string)) return Unquote(v);
             if (t == typeof(bool)) return v == "true";
-            if (t.IsEnum) return Enum.Parse(t, v.Replace('|', ','), true);
+            if (t.IsEnum) return Enum.Parse(t, v, true);
             if (t.IsPrimitive) return Convert.ChangeType(double.Parse(v.TrimEnd('f', 'F'), CultureInfo.InvariantCulture), t, CultureInfo.InvariantCulture);
-            if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4) || t == typeof(Color) || t == typeof(Quaternion))
+            if (t == typeof(Vector3))
             {
                 float[] n = SplitTop(v.Trim('(', ')'), ',').Select(x => float.Parse(x.TrimEnd('f'), CultureInfo.InvariantCulture)).ToArray();
-                float N(int i, float d = 0) => i < n.Length ? n[i] : d;
-                if (t == typeof(Vector2)) return new Vector2(N(0), N(1));
-                if (t == typeof(Vector3)) return new Vector3(N(0), N(1), N(2));
-                if (t == typeof(Vector4)) return new Vector4(N(0), N(1), N(2), N(3));
-                if (t == typeof(Color)) return new Color(N(0), N(1), N(2), N(3, 1));
-                return n.Length == 4 ? new Quaternion(n[0], n[1], n[2], n[3]) : Quaternion.Euler(N(0), N(1), N(2));
+                float N(int i) => i < n.Length ? n[i] : 0;
+                return new Vector3(N(0), N(1), N(2));
             }
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
@@ -367,16 +311,9 @@ namespace UnityEngine
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
-                if (v.StartsWith("res:"))
-                {
-                    var o = Resources.Load(v.Substring(4), t);
-                    if (o == null) Debug.LogWarning($"layout {ctx.path}: {v} not found");
-                    return o;
-                }
                 if (v.StartsWith("new:"))
                 {
                     string n = Unquote(v.Substring(4));
-                    if (t == typeof(GameObject)) return new GameObject(n, false);
                     var o = (Object)Activator.CreateInstance(t, true);
                     o.name = n;
                     return o;
@@ -385,27 +322,15 @@ namespace UnityEngine
                 if (r == null) Debug.LogWarning($"layout {ctx.path}: no object {v} for a {t.Name}");
                 return r;
             }
-            if (v.StartsWith("{"))
-            {
-                object o = Activator.CreateInstance(t, true);
-                foreach (var a in SplitTop(v.Substring(1, v.Length - 2), ','))
-                {
-                    int e = a.IndexOf('=');
-                    if (e > 0) Set(ctx, o, a.Substring(0, e).Trim(), a.Substring(e + 1).Trim(), go);
-                }
-                return o;
-            }
             throw new FormatException("cannot read " + t.Name);
         }
 
-        // The object named (or at path a/b) nearest to go in this file that fits the type.
+        // The object of that name nearest to go in this file that fits the type.
         static Object Find(Ctx ctx, GameObject go, string name, Type t)
         {
-            string[] parts = name.Split(new[] { '/' }, 2);
             Object Fit(Transform x)
             {
-                if (x.gameObject.name != parts[0]) return null;
-                if (parts.Length > 1) { x = x.Find(parts[1]); if (x == null) return null; }
+                if (x.gameObject.name != name) return null;
                 if (t == typeof(GameObject) || t == typeof(Object)) return x.gameObject;
                 return x.gameObject.GetComponent(t);
             }
@@ -444,7 +369,7 @@ namespace UnityEngine
             return s;
         }
 
-        static int Depth(char c) => c == '(' || c == '[' || c == '{' ? 1 : c == ')' || c == ']' || c == '}' ? -1 : 0;
+        static int Depth(char c) => c == '(' || c == '[' ? 1 : c == ')' || c == ']' ? -1 : 0;
 
         static List<string> SplitTop(string s, char sep)
         {

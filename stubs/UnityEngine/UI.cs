@@ -8,27 +8,22 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public abstract class UnityEventBase
     {
         // Inspector wiring (target component, method name); copied and remapped by Instantiate.
-        internal List<(Object target, string method, object arg)> persistent = new List<(Object, string, object)>();
-        public int GetPersistentEventCount() => persistent.Count;
-        public string GetPersistentMethodName(int i) => persistent[i].method;
-        public Object GetPersistentTarget(int i) => persistent[i].target;
-        internal void AddPersistent(Object target, string method, object arg) => persistent.Add((target, method, arg));
-        public abstract void RemoveAllListeners();
+        internal List<(Object target, string method)> persistent = new List<(Object, string)>();
+        internal void AddPersistent(Object target, string method) => persistent.Add((target, method));
         protected void InvokePersistent(object arg)
         {
-            foreach (var (t, m, a) in persistent.ToArray())
-                if (t) Engine.Send(t, m, a ?? arg);
+            foreach (var (t, m) in persistent.ToArray())
+                if (t) Engine.Send(t, m, arg);
         }
         internal UnityEventBase Clone(Dictionary<Object, Object> map)
         {
             var c = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            foreach (var (t, m, a) in persistent) c.persistent.Add((t != null && map.TryGetValue(t, out var n) ? n : t, m, a));
+            foreach (var (t, m) in persistent) c.persistent.Add((t != null && map.TryGetValue(t, out var n) ? n : t, m));
             return c;
         }
     }
@@ -38,8 +33,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction a) => calls.Add(a);
-        public void RemoveListener(UnityAction a) => calls.Remove(a);
-        public override void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             InvokePersistent(null);
@@ -52,8 +45,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) => calls.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
-        public override void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg)
         {
             InvokePersistent(arg);
@@ -68,22 +59,14 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
     public class EventSystem : UIBehaviour
     {
         static EventSystem _current, fallback;
-        public static EventSystem current
-        {
-            get => _current ? _current : fallback ?? (fallback = new EventSystem());
-            set => _current = value;
-        }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
+        public static EventSystem current => _current ? _current : fallback ?? (fallback = new EventSystem());
         // A pointer is over the UI only during the frame of a host tap on a Button or Toggle.
         public bool IsPointerOverGameObject() => Engine.inTap || Engine.frame == Engine.tapFrame;
         public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
@@ -91,22 +74,11 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() { if (_current == this) _current = null; }
         internal static void Reset() { _current = null; }
     }
-
-    public class BaseRaycaster : UIBehaviour { }
 }
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public sealed class Canvas : Behaviour
-    {
-        public RenderMode renderMode;
-        public Camera worldCamera;
-        public int sortingOrder;
-        public bool overrideSorting;
-        public float planeDistance = 100;
-    }
+    public sealed class Canvas : Behaviour { }
 
     public sealed class CanvasGroup : Behaviour
     {
@@ -119,57 +91,40 @@ namespace UnityEngine.UI
 {
     using UnityEngine.Events;
 
-    public class CanvasScaler : UIBehaviour { }
-    public class GraphicRaycaster : BaseRaycaster { }
-
     public class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Material m_Material;
-        public bool raycastTarget = true;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
         public RectTransform rectTransform => transform as RectTransform;
         public virtual void SetNativeSize() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { m_Color.a = alpha; }
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         [SerializeField] Sprite m_Sprite;
-        public Type type;
         public float fillAmount = 1;
-        public bool preserveAspect;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
+        // Sprites carry no pixels here: each one's native size is 100x100.
         public override void SetNativeSize()
         {
-            if (m_Sprite != null && rectTransform != null) rectTransform.sizeDelta = m_Sprite.rect.size;
+            if (m_Sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(100, 100);
         }
     }
-
-    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
-        public int fontSize = 14;
-        public Font font;
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
     }
-
-    public class Shadow : UIBehaviour { public Color effectColor; public Vector2 effectDistance; }
-    public class Outline : Shadow { }
 
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         // Interactable itself and under every CanvasGroup above it, as a tap would find it.
         public virtual bool IsInteractable()
         {
@@ -177,7 +132,7 @@ namespace UnityEngine.UI
             for (Transform t = transform; t != null; t = t.parent)
             {
                 var g = t.gameObject.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled)
+                if (g != null)
                 {
                     if (!g.interactable) return false;
                     if (g.ignoreParentGroups) break;
@@ -191,31 +146,17 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick => m_OnClick;
         internal void Press() { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
     }
 
     public class Toggle : Selectable
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
-        public Graphic graphic;
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                if (m_Group != null) m_Group.Unregister(this);
-                m_Group = value;
-                if (value != null && IsActive()) value.Register(this);
-                if (value != null && m_IsOn && IsActive()) value.NotifyToggleOn(this);
-            }
-        }
         public bool isOn { get => m_IsOn; set => Set(value); }
         void Set(bool value)
         {
@@ -247,17 +188,10 @@ namespace UnityEngine.UI
             foreach (var o in toggles.ToArray()) if (o != t) o.isOn = false;
         }
         public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public void SetAllTogglesOff() { bool a = allowSwitchOff; allowSwitchOff = true; foreach (var t in toggles.ToArray()) t.isOn = false; allowSwitchOff = a; }
     }
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true, inertia = true;
-        public float horizontalNormalizedPosition, verticalNormalizedPosition;
-        public Vector2 velocity;
-        public Vector2 normalizedPosition { get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
-        public void StopMovement() => velocity = Vector2.zero;
+        public float horizontalNormalizedPosition;
     }
 }
