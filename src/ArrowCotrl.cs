@@ -139,6 +139,11 @@ public class ArrowCotrl : MonoBehaviour
                 StayOnJianBa();
                 followCameraScript.StopAndMove();
                 followCameraScript.StopLook();
+                // A perfect shot's slow motion ends with the hit: normal speed is back after the shake.
+                if (mode == 2)
+                {
+                    StartCoroutine(DelayToResume(0.5f));
+                }
             }
             else
             {

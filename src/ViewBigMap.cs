@@ -8,8 +8,8 @@ using UnityEngine.UI;
 /// </summary>
 public class ViewBigMap : MonoBehaviour, LayerOderInterface{
 	/// <summary>
-	/// Static flags that open the stage panel or equip shop when the map appears. If both are 1,
-	/// the stage panel wins. Nothing here resets them.
+	/// Static flags that open the stage panel or equip shop on the next map visit. Start clears the one
+	/// it uses; if both are 1, the stage panel wins.
 	/// </summary>
 	public static int popStageInfo = 0;
 	public static int popShopEquip = 0;
@@ -40,10 +40,12 @@ public class ViewBigMap : MonoBehaviour, LayerOderInterface{
 	void Start () {
 		
 		if(popStageInfo == 1){
+			popStageInfo = 0;
 			// Input stays blocked until the delayed panel opens 0.26 s later.
 			canvas.interactable = false;
 			StartCoroutine(DelayStageInfo());
 		}else if(popShopEquip == 1){
+			popShopEquip = 0;
 			canvas.interactable = false;
 			StartCoroutine(DelayShopEquip());
 		}
@@ -90,14 +92,17 @@ public class ViewBigMap : MonoBehaviour, LayerOderInterface{
 			UserData.GetInstance().UnlockLevel(unlockLevelNum + 1);
 			
 			// Child unlockLevelNum is the newly unlocked level. The child after it is redrawn so
-			// it picks up the video lock. GetChild throws if either index is past the last child.
+			// it picks up the video lock, when there is one.
 			Transform child = LevelRoot.GetChild(unlockLevelNum);
 			StageButton sb = child.GetComponent<StageButton> ();
 			sb.SetLevel (unlockLevelNum + 1);
 			
-			Transform child2 = LevelRoot.GetChild(unlockLevelNum + 1);
-			StageButton sb2 = child2.GetComponent<StageButton> ();
-			sb2.SetLevel (unlockLevelNum + 2);
+			if(unlockLevelNum + 1 < LevelRoot.childCount)
+			{
+				Transform child2 = LevelRoot.GetChild(unlockLevelNum + 1);
+				StageButton sb2 = child2.GetComponent<StageButton> ();
+				sb2.SetLevel (unlockLevelNum + 2);
+			}
 		}
 	}
 

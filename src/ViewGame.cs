@@ -189,9 +189,10 @@ public class ViewGame : MonoBehaviour, LayerOderInterface
             // before the guide is told to go.
             Item2.transform.SetParent(transform, false);
             BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_RemoveGuide");
-            BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_GameUIRefresh");
-            // Setting guide1 to 1 makes IsGuide1 false from now on, unless GameData.test is set.
+            // Setting guide1 to 1 makes IsGuide1 false from now on, unless GameData.test is set. It is
+            // saved before the refresh, so the refresh no longer sees the guide.
             PlayerPrefs.SetInt("guide1", 1);
+            BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_GameUIRefresh");
         }
         else
         {

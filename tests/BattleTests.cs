@@ -88,7 +88,8 @@ public class BattleTests
     public void LastArrowWinsStarsAndUnlocksTheNextLevel()
     {
         string shots = string.Concat(Enumerable.Repeat(Shot, 5));
-        string o = Play(1, shots + "wait 2\ndump winPanel(Clone)\nclick Next\nframes 90\ndump Canvas/ViewBigMap/rect/LevelRoot/L2\ndump stageinfoPanel(Clone)\n");
+        string o = Play(1, shots + "wait 2\ndump winPanel(Clone)\nclick Next\nframes 90\ndump Canvas/ViewBigMap/rect/LevelRoot/L2\ndump stageinfoPanel(Clone)\n"
+            + "click Close\nclick Canvas/ViewBigMap/Back\nwait 1\nclick Canvas/ViewStart/Start\nwait 1\ndump Canvas\n");
         string win = After(o, "winPanel(Clone)\n");
         int stars = new[] { "star1", "star2", "star3" }.Count(x => win.Contains("    " + x + "\n"));
         Assert.InRange(stars, 1, 3);
@@ -98,6 +99,8 @@ public class BattleTests
         // Level 2 is open on the map and its stage info pops up.
         Assert.Contains("L2\n  Current\n", o);
         Assert.Contains("level \"LEVEL 2\"", o);
+        // Only the visit right after Next.
+        Assert.DoesNotContain("stageinfoPanel", After(o, "\nCanvas\n"));
     }
 
     [Fact]
@@ -149,11 +152,13 @@ public class BattleTests
     [Fact]
     public void LevelSixGuideGivesTheAimAssist()
     {
-        string o = Play(6, Hud + "click Scope\nframes 2\n" + Hud + Shot + "wait 4\n" + Hud);
+        string o = Play(6, Hud + "click Scope\nframes 2\n" + Hud + "click Scope\n" + Shot + "wait 4\n" + Hud);
         Assert.Contains("guide(Clone)\n    Item2\n      Scope\n", o);
         Assert.DoesNotContain("guide(Clone)", o.Substring(o.IndexOf("guide(Clone)") + 1));
         Assert.Equal("perfect", Grade(o));
         Assert.Contains("BullTxt \"11/40\"", o);
+        // The assist is held: no second sale.
+        Assert.Contains("[host] click Scope: not interactable", o);
     }
 
     // ---- in-process rules ----
@@ -239,17 +244,42 @@ public class BattleTests
         MSGCenter.GetInstance().Remove("Msg_TaskComplte", task);
     }
 
+    // Boots in-process and enters the level as the stage info's OK does.
+    static void EnterLevel(TempDir d, int level)
+    {
+        Game.Start(d.Path);
+        Host.LoadScene("init");
+        Host.Step(40);
+        GameConfig.GetInstance().LevelId = level;
+        GameConfig.config = Resources.Load("levels/level_" + level) as LevelInfo;
+        MSGCenter.GetInstance().RunListener("Msg_GoTo", "game");
+        Host.Step(60);
+    }
+
+    static void Shoot()
+    {
+        Host.TouchDown(500, 500);
+        Host.Wait(1);
+        Host.TouchUp();
+        Host.Wait(6);
+    }
+
+    [Fact]
+    public void PerfectShotsSlowMotionEndsBeforeTheNextRound()
+    {
+        using var d = new TempDir();
+        EnterLevel(d, 1);
+        UserData.GetInstance().AddMiaozhun();
+        Shoot();
+        Assert.Equal(11, GameShare.CurGrade);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
     [Fact]
     public void WindShiftsTheShotLessWithAStrongerArrow()
     {
         using var d = new TempDir();
-        Game.Start(d.Path);
-        Host.LoadScene("init");
-        Host.Step(40);
-        GameConfig.GetInstance().LevelId = 3;
-        GameConfig.config = Resources.Load("levels/level_3") as LevelInfo;
-        MSGCenter.GetInstance().RunListener("Msg_GoTo", "game");
-        Host.Step(60);
+        EnterLevel(d, 3);
         // How far the hit lies beside the line from the camera through the sight.
         var drift = new List<float>();
         Action<object> aim = p =>
@@ -264,10 +294,7 @@ public class BattleTests
             UserData.GetInstance().EquipArrow(arrow);
             gc.Wind = 5;
             gc.WindDir = windDir;
-            Host.TouchDown(500, 500);
-            Host.Wait(1);
-            Host.TouchUp();
-            Host.Wait(6);
+            Shoot();
         }
         MSGCenter.GetInstance().Remove("Msg_HitPos", aim);
         Assert.Equal(0.3f, drift[0], 3);

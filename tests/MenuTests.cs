@@ -79,7 +79,7 @@ public class MenuTests
         Assert.Contains("[host] click SuperBtn: not interactable", o);
         Assert.Contains("ViewStart\n  Start\n  SuperBtn\n  CoinShop\n", o);
         Assert.Matches("LuckyTime \"19:59:5\\d\"", o);
-        Assert.Contains("LevelRoot\n  L1\n    Current\n    LevelTxt \"1\"\n  L2\n    LockLevel\n", o);
+        Assert.Contains("LevelRoot\n  L1\n    Current\n    LevelTxt \"1\"\n    Shadow\n  L2\n    LockLevel\n", o);
         SetPref(d, "offline_time", Ago(3600));
         Assert.Matches("LuckyTime \"18:59:\\d\\d\"", Run(d, "wait 1\ndump Canvas/ViewStart/Lucky"));
     }
@@ -148,12 +148,64 @@ public class MenuTests
         string o = Run(d, Menu + "click Start\nwait 1\ndump " + Levels + "L1\ndump " + Levels + "L2\nclick " + Levels + "L3/LockLevel\nclick " + Levels
             + "L2/LockLevel\nframes 1\ndump Canvas\nclick Canvas/videoPanel(Clone)/BtnVideo\nframes 1\ndump " + Levels + "L2\nclick " + Levels
             + "L2/Current\nwait 1\ndump Canvas/stageinfoPanel(Clone)\nclick BtnOK\nframes 15\ndump");
-        Assert.Contains("L1\n  Current\n  LevelTxt \"1\"\nL2\n  LockLevel\n  Lock\n", o);
+        Assert.Contains("L1\n  Current\n  LevelTxt \"1\"\n  Shadow\nL2\n  LockLevel\n  Lock\n", o);
         Assert.Contains("TipTxt \"You must pass last level first!\"", o);
         Assert.Contains("TipTxt \"You must pass last level first or watch a video!\"", o);
         Assert.Contains("\nL2\n  Current\n  LevelTxt \"2\"\n", o);
         Assert.Contains("level \"LEVEL 2\"\n    task1 \"Score 25 points\"\n    task2 \"Hit 1 bullseyes\"\n    task3 \"Make 1 perfect shots\"", o);
         Assert.Contains("\nSceneLoading\n", Last(o, "loadingManager"));
+    }
+
+    [Fact]
+    public void Map_VideoOnTheLastLockUnlocksItAndCloses()
+    {
+        using var d = new TempDir();
+        InProcess(d);
+        UserData.GetInstance().UnlockLevel(14);
+        Host.Click("Canvas/ViewStart/Start");
+        Host.Wait(1);
+        Host.Click(Levels + "L15/LockLevel");
+        Host.Step();
+        Host.Click("Canvas/videoPanel(Clone)/BtnVideo");
+        Host.Step();
+        Assert.Null(Host.Find("videoPanel(Clone)"));
+        Assert.Equal("L15\n  Special\n  LevelTxt \"15\"\n", Host.Dump(Levels + "L15"));
+    }
+
+    [Fact]
+    public void ShownModelsTurnAndTheCurrentStageIconBobs()
+    {
+        using var d = new TempDir();
+        InProcess(d);
+        Host.Click("Canvas/ViewStart/Start");
+        Host.Wait(2.1f);
+        Transform icon = Host.Find(Levels + "L1/Current").transform, shadow = Host.Find(Levels + "L1/Shadow").transform;
+        // Over one 1.4 s swing the icon moves 50 and its shadow scales between 0.96 and 1.06.
+        float lo = 1e9f, hi = -1e9f, small = 9, big = 0;
+        for (int i = 0; i < 42; i++)
+        {
+            Host.Step();
+            lo = Math.Min(lo, icon.localPosition.y);
+            hi = Math.Max(hi, icon.localPosition.y);
+            small = Math.Min(small, shadow.localScale.x);
+            big = Math.Max(big, shadow.localScale.x);
+        }
+        Assert.Equal(50f, hi - lo, 0);
+        Assert.Equal(0.1f, big - small, 2);
+        Host.Click("Canvas/ViewBigMap/Back");
+        Host.Wait(1);
+        Host.Click("Canvas/ViewStart/EquipShop");
+        Host.Wait(1);
+        const string equip = "Canvas/shopPanel(Clone)/bg/EquipLayer/";
+        Transform bows = Host.Find(equip + "BowPanel/rotate").transform;
+        float y = bows.localEulerAngles.y;
+        Host.Step();
+        Assert.Equal(3f, (bows.localEulerAngles.y - y + 360) % 360, 2);
+        Host.Toggle(equip + "HeroTab");
+        Transform heroes = Host.Find(equip + "HeroPanel/root").transform;
+        y = heroes.localEulerAngles.y;
+        Host.Wait(2);
+        Assert.Equal(10f, (heroes.localEulerAngles.y - y + 360) % 360, 0);
     }
 
     [Fact]
@@ -163,7 +215,7 @@ public class MenuTests
         string o = Run(d, Menu + "click Mission\nwait 1\ndump Canvas/missionPanel(Clone)\nclick BtnMid\nwait 1\ndump Canvas/ViewStart/Mission\n"
             + "click Mission\nwait 1\nclick BtnMid\nwait 1\ndump Canvas");
         int reward = int.Parse(Regex.Match(o, "MissionReward \"(\\d+)\"").Groups[1].Value);
-        Assert.Matches("Mission\n  Doing\n    time \"00:\\d\\d:\\d\\d\"\n", o);
+        Assert.Matches("Mission\n  Doing\n    time \"\\d\\d:\\d\\d:\\d\\d\"\n", o);
         // Tapped while running it opens to get the reward, which does not complete it yet.
         Assert.DoesNotContain("missionPanel", Last(o, "Canvas"));
         Assert.NotEqual(0, (int)Prefs(d)["ints"]["user_mission"]);

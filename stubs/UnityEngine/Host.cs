@@ -27,7 +27,8 @@ namespace UnityEngine
             EventSystem.Reset();
             Time.Reset();
             Input.Reset();
-            Random.InitState(0);
+            // Seeded differently at each launch, as Unity does; a test that needs a fixed draw seeds it itself.
+            Random.InitState(Environment.TickCount);
             Debug.logger.logEnabled = true;
             Quit = false;
             Application.assets = assetsRoot;
