@@ -39,7 +39,7 @@ public class ArrowPanel : MonoBehaviour
 
     IEnumerator LoadBows()
     {
-        for (int i = 0; i < limite; i++)
+        for (int i = bows.Count; i < limite; i++)
         {
             string path = "prefab/arrow/jian_" + (i + 1);
             req = Resources.LoadAsync(path);
@@ -117,7 +117,7 @@ public class ArrowPanel : MonoBehaviour
 
     public void RefreshBow()
     {
-        for (int i = 0; i < limite; i++)
+        for (int i = 0; i < bows.Count; i++)
         {
             if (i + 1 == index)
             {
@@ -167,7 +167,7 @@ public class ArrowPanel : MonoBehaviour
         {
             return;
         }
-        for (int i = 0; i < limite; i++)
+        for (int i = 0; i < bows.Count; i++)
         {
             Destroy(bows[i]);
         }
@@ -180,7 +180,7 @@ public class ArrowPanel : MonoBehaviour
         {
             return;
         }
-        for (int i = 0; i < limite; i++)
+        for (int i = 0; i < bows.Count; i++)
         {
             if (bows[i])
             {
@@ -202,6 +202,11 @@ public class ArrowPanel : MonoBehaviour
         if (bows != null && bows.Count != 0)
         {
             RefreshBow();
+        }
+        // A load that stopped when the panel was hidden goes on from where it left off.
+        if (req != null && bows.Count < limite)
+        {
+            StartCoroutine(LoadBows());
         }
     }
 

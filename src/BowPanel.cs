@@ -38,7 +38,7 @@ public class BowPanel : MonoBehaviour
     }
     IEnumerator LoadBows()
     {
-        for (int i = 0; i < limite; i++)
+        for (int i = bows.Count; i < limite; i++)
         {
             string path = "prefab/bow/gong_" + (i + 1);
             req = Resources.LoadAsync(path);
@@ -126,7 +126,7 @@ public class BowPanel : MonoBehaviour
 
     public void RefreshBow()
     {
-        for (int i = 0; i < limite; i++)
+        for (int i = 0; i < bows.Count; i++)
         {
             if (i + 1 == index)
             {
@@ -176,7 +176,7 @@ public class BowPanel : MonoBehaviour
         {
             return;
         }
-        for (int i = 0; i < limite; i++)
+        for (int i = 0; i < bows.Count; i++)
         {
             Destroy(bows[i]);
         }
@@ -189,7 +189,7 @@ public class BowPanel : MonoBehaviour
         {
             return;
         }
-        for (int i = 0; i < limite; i++)
+        for (int i = 0; i < bows.Count; i++)
         {
             if (bows[i])
             {
@@ -211,6 +211,11 @@ public class BowPanel : MonoBehaviour
         if (bows != null && bows.Count != 0)
         {
             RefreshBow();
+        }
+        // A load that stopped when the panel was hidden goes on from where it left off.
+        if (req != null && bows.Count < limite)
+        {
+            StartCoroutine(LoadBows());
         }
     }
 

@@ -297,6 +297,7 @@ public class Breath : MonoBehaviour
         {
             // With no mounted arrow nothing is remounted, so the sight is not rebuilt either.
             Destroy(arrow);
+            Destroy(miaozhun);
             arrow = null;
             EquipBowArrow();
         }

@@ -169,8 +169,8 @@ public class DataUpdater : BaseAllSceneSingleton<DataUpdater>
     {
         Decoder decoder = new Decoder();
 
-        FileStream input = new FileStream(inFile, FileMode.Open);
-        FileStream output = new FileStream(outFile, FileMode.Create);
+        using FileStream input = new FileStream(inFile, FileMode.Open);
+        using FileStream output = new FileStream(outFile, FileMode.Create);
 
         byte[] properties = new byte[5];
         input.Read(properties, 0, 5);

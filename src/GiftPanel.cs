@@ -14,6 +14,8 @@ public class GiftPanel : MonoBehaviour, LayerOderInterface
     public Button Get;
     public Button Play;
     int nCoin;
+    Sequence getSeq;
+    bool outing;
 
     public SkeletonGraphic skeletonAnimation;
 
@@ -60,7 +62,7 @@ public class GiftPanel : MonoBehaviour, LayerOderInterface
         Play.gameObject.SetActive(true);
         SDKManager.ShowGiftAd();
         skeletonAnimation.AnimationState.SetAnimation(0, openAnimation, false);
-        Sequence seq = DOTween.Sequence();
+        Sequence seq = getSeq = DOTween.Sequence();
         // Waits 0.8 s for the open animation before the coin appears.
         seq.AppendInterval(0.8f);
         seq.AppendCallback(() =>
@@ -78,7 +80,7 @@ public class GiftPanel : MonoBehaviour, LayerOderInterface
         seq.AppendCallback(() =>
         {
             // The coins are credited only after the 0.8 s wait and the 0.2 s fly-in, 1 s after the
-            // tap.
+            // tap, or at once when the panel is left before that.
             UserData.GetInstance().AddCoin(nCoin);
         });
         seq.SetAutoKill();
@@ -104,6 +106,16 @@ public class GiftPanel : MonoBehaviour, LayerOderInterface
 
     public void OutToAct()
     {
+        // One exit only, and a reward still on its way is given before the panel goes.
+        if (outing)
+        {
+            return;
+        }
+        outing = true;
+        if (getSeq != null)
+        {
+            getSeq.Complete(true);
+        }
         Sequence seq = DOTween.Sequence();
         seq.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.InBack));
         seq.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.InBack));

@@ -212,7 +212,7 @@ public class HeroContrl : MonoBehaviour {
             {
                 Vector3 resultEuler = myTransform.localEulerAngles + breathDir;
                 float limit = offsetLimite*4;
-                float regular_xMin = RegularAngle(-limit);
+                float regular_xMin = RegularAngle(-limit*0.4f);
                 float regular_yMin = RegularAngle(-limit);
                 if (resultEuler.x < regular_xMin && resultEuler.x > 180)
 				{

@@ -46,7 +46,7 @@ public class HeroPanel : MonoBehaviour
         StartCoroutine(LoadBows());
     }
 	IEnumerator LoadBows(){
-		for (int i = 0; i < limite; i++) {
+		for (int i = bows.Count; i < limite; i++) {
             string path = "prefab/hero/hero_" + (i + 1);
 
             // Prefabs load one after another, so list slot i always holds hero_(i + 1).
@@ -104,7 +104,7 @@ public class HeroPanel : MonoBehaviour
 	//判断属于哪一个
 	public void RefreshBow()
 	{
-		for (int i = 0; i < limite; i++) {
+		for (int i = 0; i < bows.Count; i++) {
 			if (i + 1 == index) {
 				bows [i].SetActive (true);
 			} else {
@@ -146,7 +146,7 @@ public class HeroPanel : MonoBehaviour
 		if (bows.Count == 0) {
 			return;
 		}
-		for(int i = 0;i<limite;i++){
+		for(int i = 0;i<bows.Count;i++){
 			Destroy (bows [i]);
 		}
 		bows.Clear ();
@@ -156,7 +156,7 @@ public class HeroPanel : MonoBehaviour
 	{
 		if (bows.Count == 0)
 			return;
-		for(int i = 0;i<limite;i++){
+		for(int i = 0;i<bows.Count;i++){
 			if (bows [i]) {
 				bows[i].SetActive(false);
 			}
@@ -174,6 +174,10 @@ public class HeroPanel : MonoBehaviour
 	{
 		if (bows != null && bows.Count != 0) {
 			RefreshBow ();
+		}
+		// A load that stopped when the panel was hidden goes on from where it left off.
+		if (req != null && bows.Count < limite) {
+			StartCoroutine (LoadBows ());
 		}
 	}
 

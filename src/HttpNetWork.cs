@@ -27,6 +27,7 @@ public class HttpNetWork : BaseAllSceneSingleton<HttpNetWork>
         else
         {
             action(string.Empty);
+            www.Dispose();
         }
     }
 
@@ -46,6 +47,7 @@ public class HttpNetWork : BaseAllSceneSingleton<HttpNetWork>
         {
             action(getData.text);
         }
+        getData.Dispose();
     }
 
     public void Get(System.Action<string> action)

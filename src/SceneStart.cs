@@ -32,7 +32,8 @@ public class SceneStart : SceneBase
 		if (Mathf.Abs(accer.x - originX) > 0.04f)
 		{
 			flag = -1;
-			if (accer.x > originX)
+			// The way to turn is from the current angle to the new target.
+			if (accer.x * 20 > temp.z)
 			{
 				flag = 1;
 			}

@@ -46,7 +46,7 @@ public class SightPanel : MonoBehaviour
     }
 
     IEnumerator LoadBows(){
-		for (int i = 0; i < limite; i++) {
+		for (int i = bows.Count; i < limite; i++) {
             string path = "prefab/miaozhun/"+"maozhun_" + (i + 1);
             req = Resources.LoadAsync<Object>(path);
             yield return req;
@@ -132,7 +132,7 @@ public class SightPanel : MonoBehaviour
 	//判断属于哪一个
 	public void RefreshBow()
 	{
-		for (int i = 0; i < limite; i++) {
+		for (int i = 0; i < bows.Count; i++) {
 			if (i + 1 == index) {
 				bows [i].SetActive (true);
 			} else {
@@ -178,7 +178,7 @@ public class SightPanel : MonoBehaviour
 		if (bows.Count == 0) {
 			return;
 		}
-		for(int i = 0;i<limite;i++){
+		for(int i = 0;i<bows.Count;i++){
 			Destroy (bows [i]);
 		}
 		bows.Clear ();
@@ -188,7 +188,7 @@ public class SightPanel : MonoBehaviour
 	{
 		if (bows.Count == 0)
 			return;
-		for(int i = 0;i<limite;i++){
+		for(int i = 0;i<bows.Count;i++){
 			if (bows [i]) {
 				bows[i].SetActive(false);
 			}
@@ -206,6 +206,10 @@ public class SightPanel : MonoBehaviour
 	{
 		if (bows != null && bows.Count != 0) {
 			RefreshBow ();
+		}
+		// A load that stopped when the panel was hidden goes on from where it left off.
+		if (req != null && bows.Count < limite) {
+			StartCoroutine (LoadBows ());
 		}
 	}
 

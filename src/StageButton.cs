@@ -182,7 +182,7 @@ public class StageButton : MonoBehaviour {
 				GameObject vp = GameObject.Instantiate (LoadingManager.GetInstance().GetObject("prefab/ui/videoPanel")as GameObject);
 				vp.transform.SetParent ((ManagerScene.CurScene.GetComponent<SceneBase> () as SceneBase).UIRoot, false);
 
-				if(UserData.GetInstance().GetLevelInfo(config.levelId-1).Star > 0)
+				if(UserData.GetInstance().GetSuperLevelInfo(config.levelId-1).Star > 0)
 				{
 					vp.GetComponent<VideoPanel>().txt = "You need " + config.unlockStar +" stars or watch a video to unlock this level!";
 				}else{

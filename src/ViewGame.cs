@@ -482,6 +482,7 @@ public class ViewGame : MonoBehaviour, LayerOderInterface
         {
             Decrease.GetComponent<Image>().DOColor(new Color(1, 1, 1, 0), 0.5f);
         });
+        seq.AppendInterval(0.5f);
         seq.AppendCallback(() =>
         {
             Decrease.gameObject.SetActive(false);
@@ -497,7 +498,7 @@ public class ViewGame : MonoBehaviour, LayerOderInterface
         {
             GameObject earnPanelOb = Instantiate(LoadingManager.GetInstance().GetObject("prefab/ui/earnPanel")) as GameObject;
             earnPanelOb.transform.SetParent(transform.parent, false);
-            transform.SetAsLastSibling();
+            earnPanelOb.transform.SetAsLastSibling();
         }
     }
 

@@ -158,7 +158,7 @@ public class ViewSuperMap : MonoBehaviour, LayerOderInterface{
 		GameConfig.GetInstance().LevelId = lid;
 		// GameConfig must be filled before stageinfoPanel is created, because that panel's Start
 		// reads GameConfig.config.
-		GameConfig.GetInstance().data = UserData.GetInstance().GetLevelInfo(GameConfig.GetInstance().LevelId);
+		GameConfig.GetInstance().data = UserData.GetInstance().GetSuperLevelInfo(GameConfig.GetInstance().LevelId);
 		GameConfig.config = Resources.Load("superlevels/level_" + lid) as LevelInfo;
 		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "stageinfoPanel")as GameObject);
 		login.transform.SetParent (transform.parent, false);

@@ -36,6 +36,8 @@ public class LoadingManager : MonoBehaviour
     /// may appear under several views.
     /// </summary>
     public static Dictionary<string, List<string>> loadData = new Dictionary<string, List<string>>();
+    // The game view's five picked paths of each load, oldest first.
+    List<string> gameRes = new List<string>();
 
     public bool CurResLoaded { get; private set; }
 
@@ -211,8 +213,9 @@ public class LoadingManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Releases one reference per path of the previous view; paths the new view also loaded stay
-    /// held through their extra count. Throws if a listed path is no longer registered.
+    /// Releases one reference per path of the previous view, the game view's five picked ones
+    /// included; paths the new view also loaded stay held through their extra count. Throws if a
+    /// listed path is no longer registered.
     /// </summary>
     public void UnLoadLastViewRes()
     {
@@ -222,6 +225,14 @@ public class LoadingManager : MonoBehaviour
             for (int i = 0; i < resSet.Count; i++)
             {
                 ResourcesManager.GetObject(resSet[i]).Release();
+            }
+            if (lastView == "game")
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    ResourcesManager.GetObject(gameRes[i]).Release();
+                }
+                gameRes.RemoveRange(0, 5);
             }
             Resources.UnloadUnusedAssets();
         }
@@ -290,6 +301,10 @@ public class LoadingManager : MonoBehaviour
             loadIndex++;
             loadName = loadData[nextView][loadIndex];
             StartCoroutine(LoadSingle(loadName));
+        }
+        if (loadIndex >= resNum - 5)
+        {
+            gameRes.Add(loadName);
         }
     }
 

@@ -20,11 +20,15 @@ public class ResourcesManager
             {
                 yield return null;
             }
+            // A load of the same path that ran at the same time and ended first only gets counted.
+            if (loadedRes.ContainsKey(res))
+            {
+                loadedRes[res].Retain();
+                yield break;
+            }
             ResReference refer = new ResReference(res);
             refer.res = req.asset;
             refer.Retain();
-            // Two loads of the same new path running at once would both get here, and Add would
-            // throw on the second.
             loadedRes.Add(res, refer);
         }
         else

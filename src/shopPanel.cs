@@ -179,7 +179,8 @@ public class shopPanel : MonoBehaviour,LayerOderInterface
     public void OnTabChange(object data)
     {
         tabIndex =(int) data;
-
+        // The tab's toggle goes on too, so the one left is free to be tapped again.
+        (tabIndex == 1 ? BowTab : tabIndex == 2 ? ArrowTab : tabIndex == 3 ? SightTab : HeroTab).isOn = true;
         InitTab();
     }
 

@@ -20,6 +20,8 @@ public class TimeManager : MonoBehaviour
 
     float limite = 1;
     float count = 0;
+    // The saved offline time whose span the equipment timers already got.
+    string appliedOffline = string.Empty;
     // Use this for initialization
 	void Start ()
 	{
@@ -90,8 +92,8 @@ public class TimeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on Start and every time focus returns, so offline time is applied again after each
-    /// resume.
+    /// Runs on Start and every time focus returns; the equipment timers get each saved offline
+    /// span once, and LuckyTime is counted again from its saved value.
     /// </summary>
     void Init()
     {
@@ -110,9 +112,8 @@ public class TimeManager : MonoBehaviour
         {
             DateTime last = UserData.GetTime(lstr);
             DateTime now = DateTime.Now;
-            // Only the day of the year is compared, so the same date in a different year does not
-            // reset the spins.
-            if (last.DayOfYear != now.DayOfYear)
+            // A new calendar day resets the spins.
+            if (last.Date != now.Date)
             {
                 LuckyStartTime = DateTime.Now;
                 LuckyRest = 3;
@@ -141,9 +142,14 @@ public class TimeManager : MonoBehaviour
                 // With 90 seconds offline, each equipment timer is advanced by 90 and LuckyTime is
                 // lowered by 90, but not below 0.
                 time2Last = (int)(OnlineTime - OfflineTime).TotalSeconds;
-                UserData.GetInstance().DealArrowTime(time2Last);
-                UserData.GetInstance().DealBowTime(time2Last);
-                UserData.GetInstance().DealSightTime(time2Last);
+                // A focus with no pause before it saved no new time: that span was given already.
+                if (str != appliedOffline)
+                {
+                    appliedOffline = str;
+                    UserData.GetInstance().DealArrowTime(time2Last);
+                    UserData.GetInstance().DealBowTime(time2Last);
+                    UserData.GetInstance().DealSightTime(time2Last);
+                }
                 LuckyTime -= time2Last;
                 if (LuckyTime <0)
                 {

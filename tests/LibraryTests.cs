@@ -243,6 +243,12 @@ public class LibraryTests
         Assert.Null(ResourcesManager.GetObject(path));
         r.Release();
         Assert.Equal(0, r.reference);
+        // Two loads of a new path at once: the second to end counts on the first's entry.
+        var a = ResourcesManager.LoadAsync(path);
+        var b = ResourcesManager.LoadAsync(path);
+        while (a.MoveNext() | b.MoveNext())
+            Host.Step();
+        Assert.Equal(2, ResourcesManager.GetObject(path).reference);
     }
 
     [Fact]

@@ -68,6 +68,11 @@ public class MenuTests
         Assert.Equal(1, ResourcesManager.GetObject("prefab/ui/stageinfoPanel").reference);
         // Both views preload the settings panel: the map's reference stays after the start view's is released.
         Assert.Equal(1, ResourcesManager.GetObject("prefab/ui/settingPanel").reference);
+        // The map left, its coin-shortage listener goes with it.
+        Host.Click("Canvas/ViewBigMap/Back");
+        Host.Wait(1);
+        MSGCenter.GetInstance().RunListener("Msg_PopCoinNotEnough");
+        Assert.Null(Host.Find("buyCoinPanel(Clone)"));
     }
 
     [Fact]
@@ -138,7 +143,21 @@ public class MenuTests
         Assert.Contains("Name \"Hunter Bow\"\n  Price \"500\"\n  RemainTime \"Forever\"\n  Desc \"Range:  40 m\"\n  Left\n  Right\n  Using\n", Last(o, "BowPanel"));
         Assert.Equal(0, Coins(d));
         SetPref(d, "offline_time", Ago(1000));
-        Assert.Matches("RemainTime \"00:4[23]:\\d\\d\"", Run(d, Menu + "click EquipShop\nwait 1\nclick Right\nclick Right\ndump " + Bow));
+        // The bow tab is left while its models load and taken again: the load goes on and the panel wakes.
+        Assert.Matches("RemainTime \"00:4[23]:\\d\\d\"", Run(d, Menu + "click EquipShop\nframes 2\ntoggle ArrowTab\nframes 1\ntoggle BowTab\nwait 1\nclick Right\nclick Right\ndump " + Bow));
+    }
+
+    [Fact]
+    public void ShopEquipment_TimersGetAnOfflineSpanOnceThoughFocusComesBackAgain()
+    {
+        using var d = new TempDir();
+        Game.Start(d.Path);
+        UserData.GetInstance().UnlockBow(2, 3600);
+        PlayerPrefs.SetString("offline_time", Ago(1000));
+        Host.LoadScene("init");
+        Host.Wait(1);
+        Host.Find("sdkmanager").GetComponent<TimeManager>().OnApplicationFocus(true);
+        Assert.InRange(UserData.GetInstance().GetBowData(2).lastTime, 2597, 2600);
     }
 
     [Fact]
@@ -170,6 +189,31 @@ public class MenuTests
         Host.Step();
         Assert.Null(Host.Find("videoPanel(Clone)"));
         Assert.Equal("L15\n  Special\n  LevelTxt \"15\"\n", Host.Dump(Levels + "L15"));
+    }
+
+    [Fact]
+    public void Map_GiftLeftBeforeItsCoinLandsCreditsItAndStartsOnce()
+    {
+        using var d = new TempDir();
+        InProcess(d);
+        Host.Click("Canvas/ViewStart/Start");
+        Host.Wait(1);
+        int starts = 0, coins = UserData.GetInstance().GetCoin();
+        MSGCenter.GetInstance().Register("Msg_StartGame", o => starts++);
+        var gift = (GameObject)UnityEngine.Object.Instantiate(LoadingManager.GetInstance().GetObject("prefab/ui/giftPanel"));
+        gift.transform.SetParent(Host.Find("Canvas").transform, false);
+        Host.Wait(1);
+        int gain = int.Parse(gift.GetComponent<GiftPanel>().CoinNum.text);
+        Host.Click("Canvas/giftPanel(Clone)/bg/Get");
+        Host.Step();
+        Host.Click("Canvas/giftPanel(Clone)/bg/Play");
+        Host.Step();
+        Host.Click("Canvas/giftPanel(Clone)/bg/Close");
+        for (int i = 0; i < 60 && Host.Find("giftPanel(Clone)") != null; i++)
+            Host.Step();
+        int atExit = UserData.GetInstance().GetCoin();
+        Host.Wait(1);
+        Assert.Equal((coins + gain, coins + gain, 1), (atExit, UserData.GetInstance().GetCoin(), starts));
     }
 
     [Fact]

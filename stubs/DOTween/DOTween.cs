@@ -70,6 +70,18 @@ namespace DG.Tweening
             killed = true;
         }
 
+        // Jumps to the end of the last pass; a sequence's callbacks on the way fire only withCallbacks.
+        public void Complete(bool withCallbacks)
+        {
+            if (killed || complete || loops < 0)
+                return;
+            Sequence.quiet = !withCallbacks;
+            Step(duration);
+            Sequence.quiet = false;
+            complete = true;
+            killed |= autoKill;
+        }
+
         // Waits while the tween is alive and not complete.
         public CustomYieldInstruction WaitForCompletion()
         {
@@ -150,6 +162,7 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         readonly List<KeyValuePair<float, Tween>> items = new List<KeyValuePair<float, Tween>>();
+        internal static bool quiet;
 
         internal Sequence()
         {
@@ -201,7 +214,7 @@ namespace DG.Tweening
         {
             readonly TweenCallback callback;
             public Callback(TweenCallback callback) { this.callback = callback; }
-            internal override void Goto(float p) { callback(); }
+            internal override void Goto(float p) { if (!quiet) callback(); }
         }
     }
 
