@@ -30,7 +30,7 @@ public class ArrowCotrl : MonoBehaviour
     int result = -1;
     int mode = 1;
 
-    private Vector3 temp;
+    private Vector3 nextPos;
 
     /// <summary>
     /// Distance from the arrow's pivot to its tip; contact tests add it so the tip, not the pivot,
@@ -88,10 +88,10 @@ public class ArrowCotrl : MonoBehaviour
             downSpeed += downAcer * Time.deltaTime;
 
             Vector3 delta = dir * speed * Time.deltaTime + Vector3.up * downSpeed;
-            temp = myTransform.position + delta;
+            nextPos = myTransform.position + delta;
             // Ground is y = 0; the fall ends once the arrow pivot would come within one arrow
             // length of it.
-            if (temp.y - arrowLengh < 0)
+            if (nextPos.y - arrowLengh < 0)
             {
                 followCameraScript.StopAndMove();
                 drop = false;
@@ -102,8 +102,8 @@ public class ArrowCotrl : MonoBehaviour
                 }
             }
             // Pointing along the step delta makes the arrow nose down as the fall steepens.
-            myTransform.forward = (temp - myTransform.position).normalized;
-            myTransform.position = temp;
+            myTransform.forward = (nextPos - myTransform.position).normalized;
+            myTransform.position = nextPos;
         }
 
         if (shake)
@@ -126,14 +126,14 @@ public class ArrowCotrl : MonoBehaviour
         // A grade of 0 or more means a scored hit; -1 means a miss or a cover hit.
         if (result >= 0)
         {
-            temp = myTransform.position + dir * speed * Time.deltaTime;
-            Vector3 arrowTopPos = myTransform.forward * arrowLengh + temp;
+            nextPos = myTransform.position + dir * speed * Time.deltaTime;
+            Vector3 arrowTopPos = myTransform.forward * arrowLengh + nextPos;
             // Contact is tested on z only, which assumes the target plane faces the shooter along
             // +z.
             if (arrowTopPos.z >= GameShare.CurTarget.GetTargetCenter(GameShare.CurTarget.index).position.z)
             {
                 // OneShootResult runs before StayOnJianBa, and StayOnJianBa moves the arrow onto
-                // the target plane itself, so temp is never applied here.
+                // the target plane itself, so nextPos is never applied here.
                 StopFly();
                 GameConfig.GetInstance().OneShootResult(result);
                 StayOnJianBa();
@@ -147,7 +147,7 @@ public class ArrowCotrl : MonoBehaviour
             }
             else
             {
-                myTransform.position = temp;
+                myTransform.position = nextPos;
             }
 
         }
@@ -155,11 +155,11 @@ public class ArrowCotrl : MonoBehaviour
         {
             if (GameConfig.GetInstance().BowRangeEnough)
             {
-                temp = myTransform.position + dir * speed * Time.deltaTime;
+                nextPos = myTransform.position + dir * speed * Time.deltaTime;
                 if (GameShare.HitCover)
                 {
                     // The cover stops the arrow 0.2 units before the target centre plane.
-                    if (temp.z + arrowLengh >= GameShare.CurTarget.GetTargetCenter(GameShare.CurTarget.index).position.z - 0.2f)
+                    if (nextPos.z + arrowLengh >= GameShare.CurTarget.GetTargetCenter(GameShare.CurTarget.index).position.z - 0.2f)
                     {
                         StayOnCover();
                         followCameraScript.StopAndMove();
@@ -167,7 +167,7 @@ public class ArrowCotrl : MonoBehaviour
                 }
                 else
                 {
-                    if (temp.z + arrowLengh >= GameShare.CurTarget.GetTargetCenter(GameShare.CurTarget.index).position.z)
+                    if (nextPos.z + arrowLengh >= GameShare.CurTarget.GetTargetCenter(GameShare.CurTarget.index).position.z)
                     {
                         StopAndDrop();
                         followCameraScript.StopAndMove();
@@ -175,7 +175,7 @@ public class ArrowCotrl : MonoBehaviour
                 }
                 // The step is applied even on the frame contact is found, so a stuck or dropping
                 // arrow starts from the contact point.
-                myTransform.position = temp;
+                myTransform.position = nextPos;
             }
             else
             {
@@ -192,11 +192,11 @@ public class ArrowCotrl : MonoBehaviour
         if (result > 0)
         {
  
-            temp = myTransform.position + dir * speed * Time.deltaTime;
+            nextPos = myTransform.position + dir * speed * Time.deltaTime;
 
             // In the gift level the contact plane is the fixed TargetDistance, not the target
             // centre.
-            if (temp.z + arrowLengh >= GameConfig.config.TargetDistance)
+            if (nextPos.z + arrowLengh >= GameConfig.config.TargetDistance)
             {
                 StopFly();
                 GameConfig.GetInstance().OneShootResultSp(result);
@@ -206,20 +206,20 @@ public class ArrowCotrl : MonoBehaviour
             }
             else
             {
-                myTransform.position = temp;
+                myTransform.position = nextPos;
             }
         }
         else
         {
             if (GameConfig.GetInstance().BowRangeEnough)
             {
-                temp = myTransform.position + dir * speed * Time.deltaTime;
-                if (temp.z + arrowLengh >= GameConfig.config.TargetDistance)
+                nextPos = myTransform.position + dir * speed * Time.deltaTime;
+                if (nextPos.z + arrowLengh >= GameConfig.config.TargetDistance)
                 {
                     StopAndDrop();
                     followCameraScript.StopAndMoveSp();
                 }
-                myTransform.position = temp;
+                myTransform.position = nextPos;
             }
             else
             {

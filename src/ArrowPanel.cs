@@ -16,7 +16,7 @@ public class ArrowPanel : MonoBehaviour
     public GameObject Using;
     public GameObject Video;
     public Transform root;
-    private List<GameObject> bows = new List<GameObject>();
+    private List<GameObject> arrows = new List<GameObject>();
     private int index = 1;
     private int limite = GameShare.ArrowMax;
     ResourceRequest req;
@@ -34,12 +34,12 @@ public class ArrowPanel : MonoBehaviour
     void Start()
     {
         canvas.interactable = false;
-        StartCoroutine(LoadBows());
+        StartCoroutine(LoadArrows());
     }
 
-    IEnumerator LoadBows()
+    IEnumerator LoadArrows()
     {
-        for (int i = bows.Count; i < limite; i++)
+        for (int i = arrows.Count; i < limite; i++)
         {
             string path = "prefab/arrow/jian_" + (i + 1);
             req = Resources.LoadAsync(path);
@@ -53,7 +53,7 @@ public class ArrowPanel : MonoBehaviour
             go.AddComponent<ArrowAround>();
             go.transform.SetParent(root, true);
             go.SetActive(false);
-            bows.Add(go);
+            arrows.Add(go);
         }
         Init();
         canvas.interactable = true;
@@ -85,11 +85,11 @@ public class ArrowPanel : MonoBehaviour
 
     public void Init()
     {
-        if (bows.Count == 0)
+        if (arrows.Count == 0)
         {
             return;
         }
-        RefreshBow();
+        RefreshArrow();
         RefreshUI();
     }
 
@@ -100,7 +100,7 @@ public class ArrowPanel : MonoBehaviour
         {
             index = limite;
         }
-        RefreshBow();
+        RefreshArrow();
         RefreshUI();
     }
 
@@ -111,21 +111,21 @@ public class ArrowPanel : MonoBehaviour
         {
             index = 1;
         }
-        RefreshBow();
+        RefreshArrow();
         RefreshUI();
     }
 
-    public void RefreshBow()
+    public void RefreshArrow()
     {
-        for (int i = 0; i < bows.Count; i++)
+        for (int i = 0; i < arrows.Count; i++)
         {
             if (i + 1 == index)
             {
-                bows[i].SetActive(true);
+                arrows[i].SetActive(true);
             }
             else
             {
-                bows[i].SetActive(false);
+                arrows[i].SetActive(false);
             }
         }
     }
@@ -163,50 +163,50 @@ public class ArrowPanel : MonoBehaviour
 
     public void Clear()
     {
-        if (bows.Count == 0)
+        if (arrows.Count == 0)
         {
             return;
         }
-        for (int i = 0; i < bows.Count; i++)
+        for (int i = 0; i < arrows.Count; i++)
         {
-            Destroy(bows[i]);
+            Destroy(arrows[i]);
         }
-        bows.Clear();
+        arrows.Clear();
     }
 
-    public void HideBows()
+    public void HideArrows()
     {
-        if (bows.Count == 0)
+        if (arrows.Count == 0)
         {
             return;
         }
-        for (int i = 0; i < bows.Count; i++)
+        for (int i = 0; i < arrows.Count; i++)
         {
-            if (bows[i])
+            if (arrows[i])
             {
-                bows[i].SetActive(false);
+                arrows[i].SetActive(false);
             }
         }
     }
 
     public void OnDisable()
     {
-        if (bows != null && bows.Count != 0)
+        if (arrows != null && arrows.Count != 0)
         {
-            HideBows();
+            HideArrows();
         }
     }
 
     public void OnEnable()
     {
-        if (bows != null && bows.Count != 0)
+        if (arrows != null && arrows.Count != 0)
         {
-            RefreshBow();
+            RefreshArrow();
         }
         // A load that stopped when the panel was hidden goes on from where it left off.
-        if (req != null && bows.Count < limite)
+        if (req != null && arrows.Count < limite)
         {
-            StartCoroutine(LoadBows());
+            StartCoroutine(LoadArrows());
         }
     }
 

@@ -253,13 +253,13 @@ public class Breath : MonoBehaviour
         }
     }
 
-    public void MountMiaozhun(GameObject root, string arrowName, string s)
+    public void MountMiaozhun(GameObject root, string parentName, string s)
     {
         Transform[] transforms = root.GetComponentsInChildren<Transform>(true);
         bool find = false;
         for (int i = 0; i < transforms.Length; i++)
         {
-            if (transforms[i].name == arrowName)
+            if (transforms[i].name == parentName)
             {
                 miaozhunParent = transforms[i];
                 miaozhun = Instantiate(LoadingManager.GetInstance().GetObject(s)) as GameObject;

@@ -83,9 +83,9 @@ public class DataUpdater : BaseAllSceneSingleton<DataUpdater>
     public int GetVersionFromFile(string s)
     {
 
-        using (StreamReader sr1 = File.OpenText(s))
+        using (StreamReader reader = File.OpenText(s))
         {
-            string content = sr1.ReadToEnd();
+            string content = reader.ReadToEnd();
 
             MyJson.IJsonNode data = MyJson.Parse(content);
 

@@ -48,7 +48,7 @@ public class FollowTarget : MonoBehaviour
     /// <summary>
     /// Direction of the slow-motion ramp: -1 slows time, 1 speeds it back up. Look resets it to -1.
     /// </summary>
-    private float flag = -1f;
+    private float rampDirection = -1f;
 
     /// <summary>
     /// Sets ReadyPos in Awake, before any ResetPos or StopAndMove can read it.
@@ -78,11 +78,11 @@ public class FollowTarget : MonoBehaviour
         // the ramp crawls near the 0.005 floor before it turns back.
         if (this.Mode == 2 && this.look && Time.timeScale < 1f)
         {
-            Time.timeScale += this.flag * Time.deltaTime * 3f;
+            Time.timeScale += this.rampDirection * Time.deltaTime * 3f;
             if (Time.timeScale <= 0.005f)
             {
                 Time.timeScale = 0.005f;
-                this.flag = 1f;
+                this.rampDirection = 1f;
             }
 
             // The ramp ends just below 1 and hands over to follow mode. Clearing look stops this
@@ -138,14 +138,14 @@ public class FollowTarget : MonoBehaviour
         }
         else if (this.follow && this.LookTarget)
         {
-            Vector3 to2 = this.LookTarget.position + this.offset;
-            to2.y = Mathf.Clamp(to2.y, 0.5f, 6f);
-            to2.x = Mathf.Clamp(to2.x, -9f, 9f);
-            to2.z = Mathf.Clamp(to2.z, -10f, GameConfig.config.TargetDistance - 1f);
-            this.myTransform.position = Vector3.Lerp(this.myTransform.position, to2, this.smoothing * Time.deltaTime);
-            Vector3 forward2 = this.LookTarget.position - this.myTransform.position;
-            forward2.Normalize();
-            this.myTransform.forward = forward2;
+            Vector3 to = this.LookTarget.position + this.offset;
+            to.y = Mathf.Clamp(to.y, 0.5f, 6f);
+            to.x = Mathf.Clamp(to.x, -9f, 9f);
+            to.z = Mathf.Clamp(to.z, -10f, GameConfig.config.TargetDistance - 1f);
+            this.myTransform.position = Vector3.Lerp(this.myTransform.position, to, this.smoothing * Time.deltaTime);
+            Vector3 forward = this.LookTarget.position - this.myTransform.position;
+            forward.Normalize();
+            this.myTransform.forward = forward;
         }
     }
 
@@ -182,13 +182,13 @@ public class FollowTarget : MonoBehaviour
         }
         else
         {
-            int num = UnityEngine.Random.Range(1, 10);
-            if (num <= 3)
+            int roll = UnityEngine.Random.Range(1, 10);
+            if (roll <= 3)
             {
                 this.offset = new Vector3(-0.15f, 0.1f, -0.54f);
                 this.myTransform.localEulerAngles = new Vector3(15f, 0f, 0f);
             }
-            else if (num <= 6)
+            else if (roll <= 6)
             {
                 this.offset = new Vector3(0f, 0.1f, -0.54f);
                 this.myTransform.localEulerAngles = Vector3.zero;
@@ -214,7 +214,7 @@ public class FollowTarget : MonoBehaviour
     {
         this.LookTarget = t;
         this.look = true;
-        this.flag = -1f;
+        this.rampDirection = -1f;
         Time.timeScale = 0.4f;
         base.GetComponent<Camera>().fieldOfView = 44f;
     }
@@ -235,14 +235,14 @@ public class FollowTarget : MonoBehaviour
             return;
 
         this.StopFollow();
-        float z = 0f;
-        float z2 = -2.5f;
+        float y = 0f;
+        float z = -2.5f;
         float x = 0.4f;
 
         if (GameConfig.GetInstance().IsSpLevel() == true)
         {
-            z = 1.5f;
-            z2 = -5.5f;
+            y = 1.5f;
+            z = -5.5f;
             x = 0.8f;
         }
 
@@ -251,11 +251,11 @@ public class FollowTarget : MonoBehaviour
         {
             // The offset is taken from the hit surface when there is one, otherwise from the
             // target centre. SP levels sit higher, further back and more to the side.
-            to = GameShare.CurTarget.HitSurface.position + new Vector3(x, z, z2);
+            to = GameShare.CurTarget.HitSurface.position + new Vector3(x, y, z);
         }
         else
         {
-            to = GameShare.CurTarget.GetTargetCenter(0).position + new Vector3(x, z, z2);
+            to = GameShare.CurTarget.GetTargetCenter(0).position + new Vector3(x, y, z);
         }
         this.myTransform.DOMove(to, 1.5f, false).SetEase(Ease.InOutQuad);
         this.myTransform.DORotate(new Vector3(-1.5f, -8f, 2f), 1.6f);
@@ -271,9 +271,8 @@ public class FollowTarget : MonoBehaviour
         s.AppendInterval(0.7f);
         s.AppendCallback(delegate ()
         {
-            float num = 0f;
             GameShare.Hand.GetComponent<HeroContrl>().ResetPos();
-            this.myTransform.DORotate(new Vector3(0f, num, 0f), 0.4f);
+            this.myTransform.DORotate(Vector3.zero, 0.4f);
             this.myTransform.GetComponent<Camera>().DOFieldOfView(60f, 0.4f);
         });
         s.Append(this.myTransform.DOMove(this.ReadyPos, 0.4f, false).SetEase(Ease.InOutQuad));
@@ -283,7 +282,7 @@ public class FollowTarget : MonoBehaviour
             BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_EnableJianbaMove", true);
         });
         s.SetAutoKill(true);
-        s.Play<Sequence>();
+        s.Play();
     }
 
     /// <summary>
@@ -318,9 +317,8 @@ public class FollowTarget : MonoBehaviour
         s.AppendInterval(0.7f);
         s.AppendCallback(delegate ()
         {
-            float num = 0f;
             GameShare.Hand.GetComponent<HeroContrl>().ResetPos();
-            this.myTransform.DORotate(new Vector3(0f, num, 0f), 0.4f);
+            this.myTransform.DORotate(Vector3.zero, 0.4f);
             this.myTransform.GetComponent<Camera>().DOFieldOfView(60f, 0.4f);
         });
         s.Append(this.myTransform.DOMove(this.ReadyPos, 0.4f, false).SetEase(Ease.InOutQuad));
@@ -330,7 +328,7 @@ public class FollowTarget : MonoBehaviour
             BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_EnableJianbaMove", true);
         });
         s.SetAutoKill(true);
-        s.Play<Sequence>();
+        s.Play();
     }
 
     public void RecordCameraPos()

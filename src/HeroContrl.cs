@@ -26,9 +26,9 @@ public class HeroContrl : MonoBehaviour {
     /// (-999,-999) marks "no touch start recorded"; SetStartTouchPos only records a start while the
     /// value equals this sentinel.
     /// </summary>
+    private Vector2 startTouchPos = new Vector2(-999f,-999f);
+    private Vector2 lastTouchPos = new Vector2(-999f,-999f);
     private Vector2 curTouchPos = new Vector2(-999f,-999f);
-    private Vector2 curTouchPos1 = new Vector2(-999f,-999f);
-    private Vector2 curTouchPos2 = new Vector2(-999f,-999f);
     private bool validTouch;
     private bool isCtrl = false;
     private float counter = 0;
@@ -78,24 +78,24 @@ public class HeroContrl : MonoBehaviour {
 		if (IsPress () && validTouch) {
             count += Time.deltaTime;
             GetCurTouchPos ();
-            // curTouchPos is the drag anchor, so speed grows with distance from the anchor rather
+            // startTouchPos is the drag anchor, so speed grows with distance from the anchor rather
             // than with per-frame movement.
-            Vector2 vDirect = curTouchPos2 - curTouchPos;
+            Vector2 vDirect = curTouchPos - startTouchPos;
             // Screen x/y drag maps to a yaw/pitch rotation: vertical drag turns about x,
             // horizontal drag about y.
             Vector3 dir = new Vector3(-vDirect.y, vDirect.x, 0);
             dir.Normalize();
-            float rotSpeed = (float)vDirect.magnitude * 1.5f;
+            float rotSpeed = vDirect.magnitude * 1.5f;
             rotSpeed = rotSpeed * GameConfig.config.handSpeed * 0.0006f;
             Vector3 resultEuler = myTransform.localEulerAngles + dir * Time.deltaTime * rotSpeed;
             // Limits the hand to ±24° yaw and -9.6°..+24° pitch; negative bounds are written in
             // 0..360 form because localEulerAngles never reports negatives.
             float limit = offsetLimite*4;
             float regular_yMin = RegularAngle(-limit);
-            float regular_xyMin = RegularAngle(-limit*0.4f);
-            if (resultEuler.x < regular_xyMin && resultEuler.x > 180)
+            float regular_xMin = RegularAngle(-limit*0.4f);
+            if (resultEuler.x < regular_xMin && resultEuler.x > 180)
 			{
-                resultEuler.x = regular_xyMin;
+                resultEuler.x = regular_xMin;
 				// Hitting a limit moves the anchor to the current finger, so steering restarts
 				// from rest instead of pushing further past the limit.
 				ResetStartTouchPosOutRange();
@@ -285,7 +285,7 @@ public class HeroContrl : MonoBehaviour {
         if (isCtrl)
         {
             limite = 1;
-            breathSpeed = (float)GameConfig.config.shakeSpeed*0.01f;
+            breathSpeed = GameConfig.config.shakeSpeed*0.01f;
         }
         else
         {
@@ -369,18 +369,18 @@ public class HeroContrl : MonoBehaviour {
 	}
 	private void SetStartTouchPos()
 	{
-		if (Input.GetMouseButtonDown (0) && curTouchPos == new Vector2 (-999f, -999f)) {
+		if (Input.GetMouseButtonDown (0) && startTouchPos == new Vector2 (-999f, -999f)) {
 			validTouch = true;
-			curTouchPos = Input.mousePosition;
+			startTouchPos = Input.mousePosition;
 			count = 0;
 		}
 		if (Input.touchCount > 0)
 		{
 			Touch touch = Input.GetTouch (0);
-			if (touch.phase == TouchPhase.Began && curTouchPos == new Vector2 (-999f, -999f))
+			if (touch.phase == TouchPhase.Began && startTouchPos == new Vector2 (-999f, -999f))
 			{
 				validTouch = true;
-				curTouchPos = Input.GetTouch (0).position;
+				startTouchPos = Input.GetTouch (0).position;
 				count = 0;
 			}
 
@@ -390,7 +390,7 @@ public class HeroContrl : MonoBehaviour {
 	{
 		if (Input.GetMouseButton (0)) {
 			validTouch = true;
-			curTouchPos = Input.mousePosition;
+			startTouchPos = Input.mousePosition;
 		}
 		if (Input.touchCount > 0)
 		{
@@ -398,7 +398,7 @@ public class HeroContrl : MonoBehaviour {
 			if (touch.phase == TouchPhase.Moved)
 			{
 				validTouch = true;
-				curTouchPos = Input.GetTouch (0).position;
+				startTouchPos = Input.GetTouch (0).position;
 			}
 
 		}
@@ -406,27 +406,27 @@ public class HeroContrl : MonoBehaviour {
 	private void ResetStartTouchPos()
 	{
 		validTouch = false;
+		startTouchPos = new Vector2(-999f,-999f);
+		lastTouchPos = new Vector2(-999f,-999f);
 		curTouchPos = new Vector2(-999f,-999f);
-		curTouchPos1 = new Vector2(-999f,-999f);
-		curTouchPos2 = new Vector2(-999f,-999f);
 		count = 0;
 	}
     private void GetCurTouchPos()
     {
-        // Keeps the previous sample in curTouchPos1; on the first sample of a press both match, so
+        // Keeps the previous sample in lastTouchPos; on the first sample of a press both match, so
         // there is no jump from the sentinel.
-        curTouchPos1 = curTouchPos2;
+        lastTouchPos = curTouchPos;
         if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            curTouchPos2 = Input.GetTouch(0).position;
+            curTouchPos = Input.GetTouch(0).position;
         }
         else
         {
-            curTouchPos2 = Input.mousePosition;
+            curTouchPos = Input.mousePosition;
         }
         if (first)
         {
-            curTouchPos1 = curTouchPos2;
+            lastTouchPos = curTouchPos;
             first = false;
         }
 
@@ -443,7 +443,7 @@ public class HeroContrl : MonoBehaviour {
         bool isHitCollier;
         // Wind is reduced by the Defend fraction and never goes below zero, e.g. wind 10 with
         // defend 0.3 gives 7, offset 0.42 sideways.
-        float wind = GameConfig.GetInstance().Wind * (1f - (float)GameConfig.GetInstance().DefWind.Defend);
+        float wind = GameConfig.GetInstance().Wind * (1f - GameConfig.GetInstance().DefWind.Defend);
         if(wind <= 0)
         {
             wind = 0;

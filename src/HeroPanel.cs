@@ -20,10 +20,10 @@ public class HeroPanel : MonoBehaviour
 
 
     ResourceRequest req = null;
-	List<GameObject> bows = new List<GameObject>();
+	List<GameObject> heroes = new List<GameObject>();
 	/// <summary>
 	/// Runs from 1 to limite and is used directly as the HeroData key. The model for it sits at
-	/// bows[index - 1], which is the prefab hero_(index).
+	/// heroes[index - 1], which is the prefab hero_(index).
 	/// </summary>
 	int index = 1;
 	int limite = GameShare.HeroMax;
@@ -40,13 +40,13 @@ public class HeroPanel : MonoBehaviour
 
 	void Start()
 	{
-        // Buttons stay inert until every model is loaded, so no click reaches RefreshBow or
-        // RefreshUI before bows is full.
+        // Buttons stay inert until every model is loaded, so no click reaches RefreshHero or
+        // RefreshUI before heroes is full.
         canvas.interactable = false;
-        StartCoroutine(LoadBows());
+        StartCoroutine(LoadHeroes());
     }
-	IEnumerator LoadBows(){
-		for (int i = bows.Count; i < limite; i++) {
+	IEnumerator LoadHeroes(){
+		for (int i = heroes.Count; i < limite; i++) {
             string path = "prefab/hero/hero_" + (i + 1);
 
             // Prefabs load one after another, so list slot i always holds hero_(i + 1).
@@ -58,7 +58,7 @@ public class HeroPanel : MonoBehaviour
 			go.transform.SetParent (root,true);
 			go.transform.localEulerAngles = new Vector3 (0f, 180f, 0f);
 			go.SetActive (false);
-			bows.Add(go);
+			heroes.Add(go);
 		}
 
 
@@ -72,10 +72,10 @@ public class HeroPanel : MonoBehaviour
 	public void Init()
 	{
 		// shopPanel may call Init before loading ends. With no models yet it does nothing, and
-		// LoadBows calls it again once all models are in.
-		if (bows.Count == 0)
+		// LoadHeroes calls it again once all models are in.
+		if (heroes.Count == 0)
 			return;
-		RefreshBow ();
+		RefreshHero ();
 		RefreshUI ();
 	}
 
@@ -86,7 +86,7 @@ public class HeroPanel : MonoBehaviour
 		if (index == 0) {
 			index = limite;
 		}
-		RefreshBow ();
+		RefreshHero ();
 		RefreshUI ();
 	}
 
@@ -96,19 +96,19 @@ public class HeroPanel : MonoBehaviour
 		if (index == limite + 1) {
 			index = 1;
 		}
-		RefreshBow ();
+		RefreshHero ();
 		RefreshUI ();
 		
 	}
 
 	//判断属于哪一个
-	public void RefreshBow()
+	public void RefreshHero()
 	{
-		for (int i = 0; i < bows.Count; i++) {
+		for (int i = 0; i < heroes.Count; i++) {
 			if (i + 1 == index) {
-				bows [i].SetActive (true);
+				heroes [i].SetActive (true);
 			} else {
-				bows [i].SetActive (false);
+				heroes [i].SetActive (false);
 			}
 		}
 	}
@@ -143,41 +143,41 @@ public class HeroPanel : MonoBehaviour
 
 	public void Clear()
 	{
-		if (bows.Count == 0) {
+		if (heroes.Count == 0) {
 			return;
 		}
-		for(int i = 0;i<bows.Count;i++){
-			Destroy (bows [i]);
+		for(int i = 0;i<heroes.Count;i++){
+			Destroy (heroes [i]);
 		}
-		bows.Clear ();
+		heroes.Clear ();
 	}
 
-	public void HideBows()
+	public void HideHeroes()
 	{
-		if (bows.Count == 0)
+		if (heroes.Count == 0)
 			return;
-		for(int i = 0;i<bows.Count;i++){
-			if (bows [i]) {
-				bows[i].SetActive(false);
+		for(int i = 0;i<heroes.Count;i++){
+			if (heroes [i]) {
+				heroes[i].SetActive(false);
 			}
 		}
 	}
 
 	public void OnDisable()
 	{
-		if (bows != null && bows.Count != 0) {
-			HideBows ();
+		if (heroes != null && heroes.Count != 0) {
+			HideHeroes ();
 		}
 	}
 
 	public void OnEnable()
 	{
-		if (bows != null && bows.Count != 0) {
-			RefreshBow ();
+		if (heroes != null && heroes.Count != 0) {
+			RefreshHero ();
 		}
 		// A load that stopped when the panel was hidden goes on from where it left off.
-		if (req != null && bows.Count < limite) {
-			StartCoroutine (LoadBows ());
+		if (req != null && heroes.Count < limite) {
+			StartCoroutine (LoadHeroes ());
 		}
 	}
 

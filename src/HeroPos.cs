@@ -25,7 +25,6 @@ public class HeroPos : MonoBehaviour {
     public void SetHeroAndStartPos (object data)
     {
         // Places the hero PreLen units behind the origin along z.
-        float z = -GameConfig.PreLen;
-        transform.position = new Vector3(0.66f,0.1f,z);
+        transform.position = new Vector3(0.66f,0.1f,-GameConfig.PreLen);
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// one.
 /// </summary>
 public class KeyListener : BaseAllSceneSingleton<KeyListener> {
-    private float count=0;
+    private float elapsed=0;
     // Use this for initialization
     void Start () {
 	
@@ -13,19 +13,19 @@ public class KeyListener : BaseAllSceneSingleton<KeyListener> {
     // Update is called once per frame
     void Update()
     {
-        count += Time.unscaledDeltaTime;
-        if (count >=0.5f)
+        elapsed += Time.unscaledDeltaTime;
+        if (elapsed >=0.5f)
         {
             if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Menu))
             {
-                count = 0;
+                elapsed = 0;
                 BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_KeyBack",null);
             }
         }
         // Caps the counter so it cannot keep growing; 0.5 keeps the key enabled.
-        if (count >= 10f)
+        if (elapsed >= 10f)
         {
-            count = 0.5f;
+            elapsed = 0.5f;
         }
     }
 }

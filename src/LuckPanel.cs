@@ -154,7 +154,7 @@ public class LuckPanel : MonoBehaviour, LayerOderInterface
 		// before the next spin.
 		Rotate.localEulerAngles = new Vector3(0, 0, 0);
 		// Restart the free-spin cooldown.
-		TimeManager.LuckyTime = 72000;
+		TimeManager.LuckyTime = TimeManager.LuckyTimeLimite;
 		MSGCenter.GetInstance().RunListener("Msg_SpinOver", 0);
 		BtnGet.SetActive(false);
 		BtnSpin.SetActive(true);
@@ -272,13 +272,13 @@ public class LuckPanel : MonoBehaviour, LayerOderInterface
 		int res = index - 1;
 		int circleNum = 8;
 		int dur = 7;
-		float r = 360f / GirdNum * res;
+		float angle = 360f / GirdNum * res;
 
 
 		MicData data = new MicData("roll", false);
 
 		MSGCenter.GetInstance().RunListener("PLAY_EFFECT", data);
-		Tweener tween = Rotate.DOBlendableRotateBy(new Vector3(0, 0, -circleNum * 360 - r), dur, RotateMode.FastBeyond360).SetEase(Ease.InOutCirc);
+		Tweener tween = Rotate.DOBlendableRotateBy(new Vector3(0, 0, -circleNum * 360 - angle), dur, RotateMode.FastBeyond360).SetEase(Ease.InOutCirc);
 		yield return tween.WaitForCompletion();
 		SpinOver();
 	}
@@ -369,15 +369,15 @@ public class LuckPanel : MonoBehaviour, LayerOderInterface
 	/// </summary>
 	private int GetCondition(int index)
 	{
-		int tmp = 0;
+		int sum = 0;
 		int count = GameData.GetInstance().LuckyData.Count;
 		for (int i = 0; i < count; i++)
 		{
 			if (i + 1 <= index)
 			{
-				tmp += GameData.GetInstance().LuckyData[i + 1].rewardWeight;
+				sum += GameData.GetInstance().LuckyData[i + 1].rewardWeight;
 			}
 		}
-		return tmp;
+		return sum;
 	}
 }

@@ -83,12 +83,12 @@ public class MissionButton : MonoBehaviour
 		}
 		else
 		{
-			int rand = missionType;
+			int index = missionType;
 			int mode = 2;
 			GameObject obj = Instantiate(LoadingManager.GetInstance().GetObject("prefab/ui/missionPanel")) as GameObject;
 			obj.transform.SetParent(this.transform.parent.parent, false);
 			obj.GetComponent<MissionPanel>().mode = mode;
-			obj.GetComponent<MissionPanel>().curIndex = rand;
+			obj.GetComponent<MissionPanel>().curIndex = index;
 		}
 	}
 

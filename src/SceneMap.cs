@@ -45,8 +45,8 @@ public class SceneMap : SceneBase {
 	private void OnPopCoinNotEnough(object data)
 	{
 		string path = "prefab/ui/" + "buyCoinPanel";
-		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject (path)as GameObject);
-		login.transform.SetParent (UIRoot, false);
+		GameObject panel = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject (path)as GameObject);
+		panel.transform.SetParent (UIRoot, false);
 	}
 
 }

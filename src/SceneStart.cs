@@ -8,12 +8,12 @@ public class SceneStart : SceneBase
 	public Transform cj;
 
 	private Vector3 accer = Vector3.zero;
-	private Vector3 temp = Vector3.zero;
+	private Vector3 curAngles = Vector3.zero;
 	private float originX;
 	private float speed = 1;
-	private float z;
+	private float targetZ;
 	private bool rotate;
-	private float flag = 1;
+	private float direction = 1;
 
 	// Use this for initialization
 	void Start()
@@ -31,51 +31,51 @@ public class SceneStart : SceneBase
 		// Changes below 0.04 are ignored, so sensor noise doesn't retarget the tilt.
 		if (Mathf.Abs(accer.x - originX) > 0.04f)
 		{
-			flag = -1;
+			direction = -1;
 			// The way to turn is from the current angle to the new target.
-			if (accer.x * 20 > temp.z)
+			if (accer.x * 20 > curAngles.z)
 			{
-				flag = 1;
+				direction = 1;
 			}
 			originX = accer.x;
 			rotate = true;
 			// The target is 20 degrees per unit of acceleration, clamped to ±20. For example, x =
 			// 0.5 gives 10 degrees.
-			z = accer.x * 20;
-			if (z > 20)
+			targetZ = accer.x * 20;
+			if (targetZ > 20)
 			{
-				z = 20;
+				targetZ = 20;
 			}
-			if (z < -20)
+			if (targetZ < -20)
 			{
-				z = -20;
+				targetZ = -20;
 			}
-			if (z < 340 && z > 180)
+			if (targetZ < 340 && targetZ > 180)
 			{
-				z = 340;
+				targetZ = 340;
 			}
 		}
 		if (rotate)
 		{
-			// Eases toward the target by 1 degree per frame in the direction of flag.
-			temp += new Vector3(0, 0, speed * flag);
-			if (flag > 0)
+			// Eases toward the target by 1 degree per frame, the way direction points.
+			curAngles += new Vector3(0, 0, speed * direction);
+			if (direction > 0)
 			{
-				if (temp.z >= z)
+				if (curAngles.z >= targetZ)
 				{
-					temp.z = z;
+					curAngles.z = targetZ;
 					rotate = false;
 				}
 			}
 			else
 			{
-				if (temp.z <= z)
+				if (curAngles.z <= targetZ)
 				{
-					temp.z = z;
+					curAngles.z = targetZ;
 					rotate = false;
 				}
 			}
-			cj.localEulerAngles = temp;
+			cj.localEulerAngles = curAngles;
 		}
 	}
 }

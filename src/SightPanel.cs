@@ -22,9 +22,9 @@ public class SightPanel : MonoBehaviour
 
 
 	ResourceRequest req = null;
-    List<GameObject> bows = new List<GameObject>();
+    List<GameObject> sights = new List<GameObject>();
 	/// <summary>
-	/// Runs from 1 to limite and keys miaozhunqiData. The model for it sits at bows[index - 1].
+	/// Runs from 1 to limite and keys miaozhunqiData. The model for it sits at sights[index - 1].
 	/// </summary>
 	int index = 1;
 	int limite = GameShare.SightMax;
@@ -42,11 +42,11 @@ public class SightPanel : MonoBehaviour
 	void Start()
 	{
         canvas.interactable = false;
-        StartCoroutine(LoadBows());
+        StartCoroutine(LoadSights());
     }
 
-    IEnumerator LoadBows(){
-		for (int i = bows.Count; i < limite; i++) {
+    IEnumerator LoadSights(){
+		for (int i = sights.Count; i < limite; i++) {
             string path = "prefab/miaozhun/"+"maozhun_" + (i + 1);
             req = Resources.LoadAsync<Object>(path);
             yield return req;
@@ -57,7 +57,7 @@ public class SightPanel : MonoBehaviour
             go.AddComponent<ArrowAround>();
             go.transform.SetParent (root,true);
 			go.SetActive (false);
-			bows.Add(go);
+			sights.Add(go);
 		}
 
 
@@ -100,11 +100,11 @@ public class SightPanel : MonoBehaviour
     public void Init()
 	{
 
-		// Skipped until LoadBows has filled the list, and LoadBows then calls Init itself.
-		if (bows.Count == 0) {
+		// Skipped until LoadSights has filled the list, and LoadSights then calls Init itself.
+		if (sights.Count == 0) {
 			return;
 		}
-		RefreshBow ();
+		RefreshSight ();
 		RefreshUI ();
 	}
 
@@ -114,7 +114,7 @@ public class SightPanel : MonoBehaviour
 		if (index == 0) {
 			index = limite;
 		}
-		RefreshBow ();
+		RefreshSight ();
 		RefreshUI ();
 	}
 
@@ -124,19 +124,19 @@ public class SightPanel : MonoBehaviour
 		if (index == limite + 1) {
 			index = 1;
 		}
-		RefreshBow ();
+		RefreshSight ();
 		RefreshUI ();
 
 	}
 
 	//判断属于哪一个
-	public void RefreshBow()
+	public void RefreshSight()
 	{
-		for (int i = 0; i < bows.Count; i++) {
+		for (int i = 0; i < sights.Count; i++) {
 			if (i + 1 == index) {
-				bows [i].SetActive (true);
+				sights [i].SetActive (true);
 			} else {
-				bows [i].SetActive (false);
+				sights [i].SetActive (false);
 			}
 		}
 	}
@@ -175,41 +175,41 @@ public class SightPanel : MonoBehaviour
 
 	public void Clear()
 	{
-		if (bows.Count == 0) {
+		if (sights.Count == 0) {
 			return;
 		}
-		for(int i = 0;i<bows.Count;i++){
-			Destroy (bows [i]);
+		for(int i = 0;i<sights.Count;i++){
+			Destroy (sights [i]);
 		}
-		bows.Clear ();
+		sights.Clear ();
 	}
 
-	public void HideBows()
+	public void HideSights()
 	{
-		if (bows.Count == 0)
+		if (sights.Count == 0)
 			return;
-		for(int i = 0;i<bows.Count;i++){
-			if (bows [i]) {
-				bows[i].SetActive(false);
+		for(int i = 0;i<sights.Count;i++){
+			if (sights [i]) {
+				sights[i].SetActive(false);
 			}
 		}
 	}
 
 	public void OnDisable()
 	{
-		if (bows != null && bows.Count != 0) {
-			HideBows ();
+		if (sights != null && sights.Count != 0) {
+			HideSights ();
 		}
 	}
 
 	public void OnEnable()
 	{
-		if (bows != null && bows.Count != 0) {
-			RefreshBow ();
+		if (sights != null && sights.Count != 0) {
+			RefreshSight ();
 		}
 		// A load that stopped when the panel was hidden goes on from where it left off.
-		if (req != null && bows.Count < limite) {
-			StartCoroutine (LoadBows ());
+		if (req != null && sights.Count < limite) {
+			StartCoroutine (LoadSights ());
 		}
 	}
 

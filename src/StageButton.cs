@@ -160,7 +160,7 @@ public class StageButton : MonoBehaviour {
 			if ( UserData.GetInstance().IsLevelUnlock( config.levelId -1 )  )
 			{
 				GameObject vp = GameObject.Instantiate (LoadingManager.GetInstance().GetObject("prefab/ui/videoPanel")as GameObject);
-				vp.transform.SetParent ((ManagerScene.CurScene.GetComponent<SceneBase> () as SceneBase).UIRoot, false);
+				vp.transform.SetParent (ManagerScene.CurScene.GetComponent<SceneBase> ().UIRoot, false);
 				LevelData lastLevel = UserData.GetInstance().GetLevelInfo(config.levelId-1);
 				// Stars on the previous level mean it was passed, so the player is told the star
 				// total from unlockStar instead.
@@ -173,14 +173,14 @@ public class StageButton : MonoBehaviour {
 			
 			} else {
 				GameObject tp = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/tipsPanel")as GameObject);
-				tp.transform.SetParent ((ManagerScene.CurScene.GetComponent<SceneBase> () as SceneBase).UIRoot, false);
+				tp.transform.SetParent (ManagerScene.CurScene.GetComponent<SceneBase> ().UIRoot, false);
 				tp.GetComponent<TipsPanel>().txt = "You must pass last level first!";
 			}
 		}else{
 			if ( UserData.GetInstance().IsSuperLevelUnlock( config.levelId -1 )  )
 			{
 				GameObject vp = GameObject.Instantiate (LoadingManager.GetInstance().GetObject("prefab/ui/videoPanel")as GameObject);
-				vp.transform.SetParent ((ManagerScene.CurScene.GetComponent<SceneBase> () as SceneBase).UIRoot, false);
+				vp.transform.SetParent (ManagerScene.CurScene.GetComponent<SceneBase> ().UIRoot, false);
 
 				if(UserData.GetInstance().GetSuperLevelInfo(config.levelId-1).Star > 0)
 				{
@@ -191,7 +191,7 @@ public class StageButton : MonoBehaviour {
 				
 			} else {
 				GameObject tp = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/tipsPanel")as GameObject);
-				tp.transform.SetParent ((ManagerScene.CurScene.GetComponent<SceneBase> () as SceneBase).UIRoot, false);
+				tp.transform.SetParent (ManagerScene.CurScene.GetComponent<SceneBase> ().UIRoot, false);
 				tp.GetComponent<TipsPanel>().txt = "You must pass last level first!";
 			}
 		}

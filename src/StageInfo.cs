@@ -77,9 +77,9 @@ public class StageInfo : MonoBehaviour,LayerOderInterface {
 			{
 				BaseAllSceneSingleton<MSGCenter>.GetInstance().RunListener("Msg_GoTo","game");
 			}else{
-				GameObject bannerPrefab = GameObject.Instantiate(LoadingManager.GetInstance().GetObject("prefab/ui/giftPanel")as GameObject);
-				bannerPrefab.transform.SetParent(transform.parent,false);
-				bannerPrefab.transform.SetAsLastSibling();
+				GameObject panel = GameObject.Instantiate(LoadingManager.GetInstance().GetObject("prefab/ui/giftPanel")as GameObject);
+				panel.transform.SetParent(transform.parent,false);
+				panel.transform.SetAsLastSibling();
 			}
 		});
 		sequence.SetAutoKill (true);

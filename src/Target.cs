@@ -77,7 +77,7 @@ public class Target : MonoBehaviour
     /// Shared by every surface of this target, so all pingpong surfaces turn around together. This
     /// holds only while mountNum is 1 for pingpong types.
     /// </summary>
-    private int flag = 1;         //路点方向标记
+    private int wayDirection = 1;         //路点方向标记
     //子靶挂载点集合
     private List<Transform> TargetMountTrans = new List<Transform>();
     //子靶集合
@@ -445,17 +445,17 @@ public class Target : MonoBehaviour
         {
             // Pingpong bounces at the ends: with 4 points, 0→1→2→3→2→1→0. With a single waypoint
             // both checks fire and it returns 0.
-            int temp = index + flag;
+            int temp = index + wayDirection;
             if (temp > max)
             {
-                flag *= -1;
-                temp = index + flag;
+                wayDirection *= -1;
+                temp = index + wayDirection;
             }
 
             if (temp < 0)
             {
-                flag *= -1;
-                temp = index + flag;
+                wayDirection *= -1;
+                temp = index + wayDirection;
             }
 
             return temp;

@@ -12,7 +12,7 @@ public class TargetLRMove : MonoBehaviour
     private Vector3 moveDir = new Vector3(1, 0, 0);
 
     private Vector3 tempVec;            //临时计算使用的容器
-    private float flag = 1;
+    private float dirSign = 1;
 
     void Awake()
     {
@@ -31,17 +31,17 @@ public class TargetLRMove : MonoBehaviour
     {
         if (canMove)
         {
-            tempVec = myTransform.localPosition + flag * speed * moveDir * Time.deltaTime;
+            tempVec = myTransform.localPosition + dirSign * speed * moveDir * Time.deltaTime;
             // Clamping to the bound before reversing keeps a large frame step from carrying the
             // bar past the limit. The turn-around frame snaps to the edge.
             if (tempVec.x >= 4.10f)
             {
                 myTransform.localPosition = new Vector3(4.10f,tempVec.y,tempVec.z);
-                flag *= -1;
+                dirSign *= -1;
             }else if(tempVec.x <= -4.10f)
             {
                 myTransform.localPosition = new Vector3(-4.10f, tempVec.y, tempVec.z);
-                flag *= -1;
+                dirSign *= -1;
             }
             else
             {

@@ -96,7 +96,7 @@ public class ViewGame : MonoBehaviour, LayerOderInterface
         RefreshUI(null);
         LayerOderManager.GetInstance().Push(this);
         SDKManager.EnterScene("GameLayer");
-        SDKManager.StartLevel((int)GameConfig.config.levelId);
+        SDKManager.StartLevel(GameConfig.config.levelId);
 
     }
 

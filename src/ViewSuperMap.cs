@@ -122,26 +122,26 @@ public class ViewSuperMap : MonoBehaviour, LayerOderInterface{
 	
 	public void OnClickCoinShop()
 	{
-		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "shopPanel")as GameObject);
-		login.transform.SetParent (transform.parent, false);
-		login.transform.SetAsLastSibling ();
+		GameObject panel = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "shopPanel")as GameObject);
+		panel.transform.SetParent (transform.parent, false);
+		panel.transform.SetAsLastSibling ();
 	}
 	
 	public void OnClickEquipShop()
 	{
-		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "shopPanel")as GameObject);
-		login.transform.SetParent (transform.parent, false);
-		login.transform.SetAsLastSibling ();
+		GameObject panel = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "shopPanel")as GameObject);
+		panel.transform.SetParent (transform.parent, false);
+		panel.transform.SetAsLastSibling ();
 		
 		// LayerIndex 2 is set here, while the coin shop keeps the prefab's default.
-		login.GetComponent<shopPanel>().LayerIndex = 2;
+		panel.GetComponent<shopPanel>().LayerIndex = 2;
 	}
 	
 	public void OnClickSetting()
 	{
-		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "settingPanel")as GameObject);
-		login.transform.SetParent (transform.parent, false);
-		login.transform.SetAsLastSibling ();
+		GameObject panel = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "settingPanel")as GameObject);
+		panel.transform.SetParent (transform.parent, false);
+		panel.transform.SetAsLastSibling ();
 	}
 	
 	public void OnStageButtonClick(object data)
@@ -160,9 +160,9 @@ public class ViewSuperMap : MonoBehaviour, LayerOderInterface{
 		// reads GameConfig.config.
 		GameConfig.GetInstance().data = UserData.GetInstance().GetSuperLevelInfo(GameConfig.GetInstance().LevelId);
 		GameConfig.config = Resources.Load("superlevels/level_" + lid) as LevelInfo;
-		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "stageinfoPanel")as GameObject);
-		login.transform.SetParent (transform.parent, false);
-		login.transform.SetAsLastSibling ();
+		GameObject panel = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui/" + "stageinfoPanel")as GameObject);
+		panel.transform.SetParent (transform.parent, false);
+		panel.transform.SetAsLastSibling ();
 	}
 	
 	public void OnStartGame(object data)
@@ -175,9 +175,9 @@ public class ViewSuperMap : MonoBehaviour, LayerOderInterface{
 		yield return new WaitForSeconds(0.26f);
 		
 		// The panel shows whatever GameConfig.config already holds.
-		GameObject login = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui" + "/stageinfoPanel")as GameObject);
-		login.transform.SetParent (transform.parent, false);
-		login.transform.SetAsLastSibling ();
+		GameObject panel = GameObject.Instantiate (LoadingManager.GetInstance ().GetObject ("prefab/ui" + "/stageinfoPanel")as GameObject);
+		panel.transform.SetParent (transform.parent, false);
+		panel.transform.SetAsLastSibling ();
 		
 		canvas.interactable = true;
 	}

@@ -32,7 +32,7 @@ public class WinPanel : MonoBehaviour, LayerOderInterface
     void Start()
     {
         // The star count is reported first, for both layouts.
-        SDKManager.LevelStar((int)GameConfig.config.levelId, GameConfig.GetInstance().CurData.Star);
+        SDKManager.LevelStar(GameConfig.config.levelId, GameConfig.GetInstance().CurData.Star);
         // Native picks a compact layout without task ticks or slide-in, plus native ad and banner
         // handling.
         if (!Native)
@@ -257,7 +257,7 @@ public class WinPanel : MonoBehaviour, LayerOderInterface
     //下一关
     public void OnClickNext()
     {
-        int lId = (int)GameConfig.config.levelId + 1;
+        int lId = GameConfig.config.levelId + 1;
         if (GameShare.CurMode == 1)
         {
             if (lId > GameShare.LevelMax)

@@ -222,10 +222,10 @@ public class SDKManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only z+1 is sent as the position, so z=0 becomes position "1". When RemoveAD is 1, no
+    /// Only index+1 is sent as the position, so index=0 becomes position "1". When RemoveAD is 1, no
     /// interstitial ad is shown on either platform.
     /// </summary>
-    public static void ShowFullScreenAd(int z)
+    public static void ShowFullScreenAd(int index)
     {
         Debug.LogError("ZALDATO--SDKManager--ShowFullScreenAd");
         if (RemoveAD == 1)
@@ -238,8 +238,8 @@ public class SDKManager : MonoBehaviour
         }
         else if (Application.platform == platIOS)
         {
-            string aa = "{\"page\":\"main\",\"position\":\"" + (z + 1).ToString() + "\",\"gapEnable\":\"false\"}";
-            MetaUnity.invokeMeta(1048579, aa);
+            string json = "{\"page\":\"main\",\"position\":\"" + (index + 1).ToString() + "\",\"gapEnable\":\"false\"}";
+            MetaUnity.invokeMeta(1048579, json);
         }
     }
 
@@ -256,8 +256,8 @@ public class SDKManager : MonoBehaviour
         }
         else if (Application.platform == platIOS)
         {
-            string aa = "{\"page\":\"pause\"}";
-            MetaUnity.invokeMeta(1048578, aa);
+            string json = "{\"page\":\"pause\"}";
+            MetaUnity.invokeMeta(1048578, json);
         }
     }
 
@@ -274,8 +274,8 @@ public class SDKManager : MonoBehaviour
         }
         else if (Application.platform == platIOS)
         {
-            string aa = "{\"page\":\"success\"}";
-            MetaUnity.invokeMeta(1048578, aa);
+            string json = "{\"page\":\"success\"}";
+            MetaUnity.invokeMeta(1048578, json);
         }
     }
 
@@ -292,8 +292,8 @@ public class SDKManager : MonoBehaviour
         }
         else if (Application.platform == platIOS)
         {
-            string aa = "{\"page\":\"fail\"}";
-            MetaUnity.invokeMeta(1048578, aa);
+            string json = "{\"page\":\"fail\"}";
+            MetaUnity.invokeMeta(1048578, json);
         }
     }
 

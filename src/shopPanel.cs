@@ -262,15 +262,15 @@ public class shopPanel : MonoBehaviour,LayerOderInterface
     {
         // Slides the panel up to y = 1800, then destroys it. OnDestroy then unregisters the
         // messages and leaves LayerOderManager.
-        Sequence seq1 = DOTween.Sequence();
-        seq1.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.OutSine));
-        seq1.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.OutSine));
-        seq1.AppendCallback(() =>
+        Sequence seq = DOTween.Sequence();
+        seq.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.OutSine));
+        seq.Append(bg.DOAnchorPos(new Vector2(0, 1800), 0.3f).SetEase(Ease.OutSine));
+        seq.AppendCallback(() =>
         {
             Destroy(this.gameObject);
         });
-        seq1.SetAutoKill(true);
-        seq1.Play();
+        seq.SetAutoKill(true);
+        seq.Play();
     }
 
     public void OnClickCoin()

@@ -1,4 +1,4 @@
-// Battle jobs 9-11: player runs through the map into a level, then the level rules in-process.
+// Battle: the player runs through the map into a level, then the level rules in-process.
 using System;
 using System.Collections.Generic;
 using System.Linq;

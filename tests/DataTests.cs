@@ -1,4 +1,4 @@
-// Data and core: the boot's config data update (job 1), LZMA, MyJson, SqliteDatabase, UserData, MSGCenter,
+// Data and core: the boot's config data update, LZMA, MyJson, SqliteDatabase, UserData, MSGCenter,
 // SoundManager, TipsManager and HttpNetWork.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Library calls (jobs 15-21) that the game never reaches or that are public calls: Spine timelines, FullSerializer
+// Library calls that the game never reaches or that are public calls: Spine timelines, FullSerializer
 // converters, the iOS ad callback, SDKManager on the Android stand-in, UIView/Interactable, MyToggle, GameUtil,
 // the JSON messages, DataTable/DataRow, ResourcesManager counting and LoadingManager's game-view slots.
 using System;

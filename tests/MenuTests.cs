@@ -1,5 +1,5 @@
-// The menu side (jobs 1-8, 12-14): the player on a fresh data folder, driven by its commands, checked on what it
-// prints and saves; a few runs in-process where the state is not printed. Then the rules those jobs rest on.
+// The menu side: the player on a fresh data folder, driven by its commands, checked on what it
+// prints and saves; a few runs in-process where the state is not printed. Then the rules the menus rest on.
 using System;
 using System.IO;
 using System.Reflection;
